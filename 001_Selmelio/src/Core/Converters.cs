@@ -74,7 +74,7 @@ namespace Selmelio.Core
             return new TimeSpan();
         }
 
-        public static string ToNullableString(object value)
+        public static string ToNullableString(this object value)
         {
             if (value == null)
             {

@@ -210,6 +210,7 @@ namespace Selmelio.Core
                         }
                     }
                 }
+                ProcessRetryQueue();
 
                 Thread.Sleep(ThreadWaitDelay);
             }

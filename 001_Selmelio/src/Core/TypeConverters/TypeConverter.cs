@@ -4,12 +4,12 @@ namespace Selmelio.Core.TypeConverters
 {
     public abstract class TypeConverter<T> : iTypeConverter
     {
-        public abstract String ToString(T v);
+        public abstract string ToString(T v);
 
         public abstract int ToInteger(T v);
         public abstract double ToDouble(T v);
         public abstract long ToLong(T v);
-        public abstract Boolean ToBool(T v);
+        public abstract bool ToBool(T v);
         public abstract decimal ToDecimal(T v);
         public abstract float ToFloat(T v);
         public abstract DateTime ToDateTime(T v);
@@ -30,7 +30,7 @@ namespace Selmelio.Core.TypeConverters
         /// at run time, and its result is converted to TOut at run time. If the value is not a T,
         /// the binder throws instead of this returning false.
         /// </summary>
-        public Boolean To<TOut>(dynamic value, out TOut output)
+        public bool To<TOut>(dynamic value, out TOut output)
         {
             switch (Type.GetTypeCode(typeof(TOut)))
             {

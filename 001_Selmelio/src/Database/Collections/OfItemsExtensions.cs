@@ -6,47 +6,6 @@ namespace Selmelio.Database.Collections;
 
 public static class OfItemsExtensions
 {
-    public static ConcurrentDictionary<Type, ConcurrentDictionary<string, PropertyInfo>> TypePublicProperties { get; } = new();
-
-    /// <summary>
-    /// Results are cached per type, so later calls return the same dictionary instance; keys are
-    /// lower-cased property names, so lookups are case-insensitive only if callers lower-case too.
-    /// </summary>
-    public static ConcurrentDictionary<string, PropertyInfo> PublicProperties(this Type type)
-    {
-        if (TypePublicProperties.TryGetValue(type, out var cachedProperties))
-        {
-            return cachedProperties;
-        }
-
-        var dict = new ConcurrentDictionary<string, PropertyInfo>();
-
-        // Interface results are built fresh on every call and never stored in
-        // TypePublicProperties.
-        if (type.IsInterface)
-        {
-            foreach (var p in type.PropertiesFromInterface())
-            {
-                // TryAdd keeps the first property seen when two names differ only by case.
-                dict.TryAdd(p.Name.ToLowerInvariant(), p);
-            }
-
-            return dict;
-        }
-
-        // FlattenHierarchy has no effect on instance members; inherited public instance properties
-        // are returned by GetProperties anyway.
-        foreach (var p in type.GetProperties(BindingFlags.FlattenHierarchy | BindingFlags.Instance | BindingFlags.Public))
-        {
-            dict.TryAdd(p.Name.ToLowerInvariant(), p);
-        }
-
-        // Two threads can race here; TryAdd keeps the first dictionary, but the loser still
-        // returns its own copy.
-        TypePublicProperties.TryAdd(type, dict);
-        return dict;
-    }
-
     private static ConcurrentDictionary<Type, Dictionary<string, PropertyInfo>> OfItemsPropertiesCache { get; } = new();
 
     /// <summary>

@@ -1,0 +1,13 @@
+namespace PrisaRia.Date
+{
+    /// <summary>
+    /// Type of public holiday
+    /// </summary>
+    public enum PublicHolidayType
+    {
+        /// <summary>
+        /// Public holiday
+        /// </summary>
+        Public
+    }
+}
