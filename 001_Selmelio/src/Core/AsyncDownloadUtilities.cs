@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using System.Net;
 using System.Net.Http;
 using System.Collections.Generic;
-using Curl;
+using static Selmelio.Core.Curl;
 
 namespace Selmelio.Core {
 
@@ -136,7 +136,7 @@ namespace Selmelio.Core {
                 foreach (var kvp in QueryString) theUrl = theUrl + "&" + kvp.Key + "=" + kvp.Value.Escape();
 
             using(var client = new HttpClient())
-            using(var response = await client.GetAsync(theUrl)) { 
+            using(var response = await WithHeaders(client).GetAsync(theUrl)) { 
                 Target.EnsureFolderExists();
              
                 try {
@@ -155,6 +155,11 @@ namespace Selmelio.Core {
 
             }
             
+        }
+
+        private HttpClient WithHeaders(HttpClient client) {
+            foreach (var header in Headers) client.DefaultRequestHeaders.Add(header.Key, header.Value);
+            return client;
         }
 
         /// <summary>

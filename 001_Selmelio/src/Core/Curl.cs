@@ -139,7 +139,7 @@ namespace Selmelio.Core
 			{ 
 				result = await ExecuteAsync();
 			}).Wait();
-            if (result.Success == false)
+            if (result.IsSuccessful == false)
             {
                 errorMessage = result.ErrorMessage;
                 response = null;
@@ -179,7 +179,7 @@ namespace Selmelio.Core
 			// Post data is built for every method except Get. A failure here returns only its
 			// message, and no response is built.
 			var res = await CreateRequest().GetResponseMessage(Method, RequestUrl, PostToString(), ContentType);
-			if(res.Success == false)
+			if(res.IsSuccessful == false)
 			{
 				return new AsyncResult<CurlResponse>(res.ErrorMessage);
 			}
@@ -265,7 +265,7 @@ namespace Selmelio.Core
 			//http://stackoverflow.com/questions/540896/c-sharp-enumerating-collections-and-adding-to-collections
 			foreach (KeyValuePair<string, string> entry in dict.ToArray())
 			{
-				returnVal = returnVal.AddToList(entry.Key + "=" + entry.Value.Escape(), "&");
+				returnVal = returnVal.AddToList(entry.Key + "=" + entry.Value, "&");
 			}
 
 			return returnVal;
@@ -370,9 +370,8 @@ namespace Selmelio.Core
 
 		public async Task<AsyncResult<CurlResponse>> Upload(byte[] image, string fileName)
 		{
-            // Only Url is taken from this instance. Headers, Timeout and Proxy are not applied to
-            // this client.
-            using var client = new HttpClient();
+            // Headers, such as the authorization key, and Timeout are applied as for Execute.
+            using var client = CreateRequest();
 
             string boundary = "Upload----" + DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			using var content = new MultipartFormDataContent(boundary);
@@ -393,7 +392,7 @@ namespace Selmelio.Core
 				result = await Upload(binaryData, fileName);
 			}).Wait();
 
-			if(result.Success == false)
+			if(result.IsSuccessful == false)
 			{
 				response = null;
 				errorMessage = result.ErrorMessage;

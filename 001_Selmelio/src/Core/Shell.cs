@@ -31,9 +31,9 @@ namespace Selmelio.Core
 		public Shell(string exe, string args)
         {
             Exe = exe;
-            // A value that already starts with a double quote is taken as quoted and left alone,
-            // so passing a quoted path never gets a second pair of quotes.
-            if (Exe.Left(1) != "\"") // do not re-escape
+            // Only a path with spaces is quoted; a plain program name is passed as it is, and a
+            // value that already starts with a double quote is left alone.
+            if (Exe.Left(1) != "\"" && Exe.Contains(' ')) // do not re-escape
             {
                 Exe = "\"" + Exe + "\""; // escape with double-quotes in case there are spaces in names
             }

@@ -177,7 +177,7 @@ namespace Selmelio.Core
 			{
 				foreach (var _pv in Post)
 				{
-					curl.AddPostVariable(_pv.Key, _pv.Value, true);
+					curl.AddPostVariable(_pv.Key, _pv.Value, false);
 				}
 			}
 			if (QueryString != null)

@@ -1,5 +1,5 @@
 using Selmelio.Core.SolriVanAPIServer.Abstracts;
-using Curl;
+using static Selmelio.Core.Curl;
 
 namespace Selmelio.Core.SolriVanAPIServer;
 
