@@ -30,7 +30,10 @@ public static class StringExtensions
 
 	public static string Strip(this string value, string toRemove) => value.DoReplace(toRemove, string.Empty);
 
-	public static string StripPunctuation(this string value) => new string(value.Where(c => !char.IsPunctuation(c)).ToArray());
+	/// <summary>
+	/// Removes punctuation but the double quotes and dashes that mark phrases and excluded words.
+	/// </summary>
+	public static string StripPunctuation(this string value) => new string(value.Where(c => !char.IsPunctuation(c) || c == '"' || c == '-').ToArray());
 
 	public static string StripStarting(this string value, string prefix) => value != null && value.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) ? value.Substring(prefix.Length) : value;
 
@@ -44,6 +47,27 @@ public static class StringExtensions
 	/// Replaces every "{key}" in the text with the value.
 	/// </summary>
 	public static string PopulatePlaceholder(this string data, string key, string value) => data.Replace("{" + key + "}", value, StringComparison.OrdinalIgnoreCase);
+
+	/// <summary>
+	/// True when the words differ by at most one edit (two for words longer than four letters), ignoring case.
+	/// </summary>
+	public static bool IsCloseTo(this string value, string other)
+	{
+		value = (value ?? string.Empty).ToLowerInvariant();
+		other = (other ?? string.Empty).ToLowerInvariant();
+		var allowed = Math.Max(value.Length, other.Length) > 4 ? 2 : 1;
+		if (Math.Abs(value.Length - other.Length) > allowed) return false;
+		var previous = Enumerable.Range(0, other.Length + 1).ToArray();
+		for (var i = 1; i <= value.Length; i++)
+		{
+			var current = new int[other.Length + 1];
+			current[0] = i;
+			for (var j = 1; j <= other.Length; j++)
+				current[j] = Math.Min(Math.Min(current[j - 1], previous[j]) + 1, previous[j - 1] + (value[i - 1] == other[j - 1] ? 0 : 1));
+			previous = current;
+		}
+		return previous[other.Length] <= allowed;
+	}
 
 	public static bool ToBool(this string value) => Converters.ToBoolean(value);
 
