@@ -322,7 +322,7 @@ namespace Selmelio.Database
 
         }
 
-        private static DatabaseTableColumnTypes GetDatabaseTableColumnType<TValueType>()
+        internal static DatabaseTableColumnTypes GetDatabaseTableColumnType<TValueType>()
         {
             Type type = typeof(TValueType);
             if (type == typeof(int) || type == typeof(long) || type == typeof(bool))

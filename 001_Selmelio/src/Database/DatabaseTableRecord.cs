@@ -31,3 +31,37 @@ namespace Selmelio.Database
     }
 
 }
+
+namespace Selmelio.Database
+{
+    /// <summary>
+    /// One row of a table; updates and refreshes go through its table.
+    /// </summary>
+    public class DatabaseTableRecord : Record
+    {
+        public DatabaseTableRecord(DatabaseTable table, int id, System.Collections.Generic.Dictionary<string, string> values)
+        {
+            Table = table;
+            Id = id;
+            Data = values;
+        }
+
+        public DatabaseTable Table { get; }
+
+        public override string TableName => Table.Name;
+
+        public override bool Update(System.Collections.Generic.Dictionary<string, string> values, out string errorMessage)
+        {
+            if (!Table.Update(Id, values, out errorMessage))
+                return false;
+            Selmelio.Core.CollectionExtensions.Extend(Data, values);
+            return true;
+        }
+
+        public override void Refresh()
+        {
+            if (Table.Records.Get(Id, out var fresh))
+                Data = fresh.Data;
+        }
+    }
+}

@@ -11,7 +11,7 @@ public abstract partial class Database<TConnection, TCommand> : Database
 
     public override bool ChangeColumnSize(DatabaseTable table, DatabaseTableColumnData column, int size, out string errorMessage)
     {
-        if (column.Type != DatabaseTableColumnTypes.Text)
+        if (column.Type != DatabaseTableColumnTypes.String)
         {
             errorMessage = null;
             return true;
