@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -52,9 +53,12 @@ public class PostgreSQL : Database<NpgsqlConnection, NpgsqlCommand>
         return true;
     }
 
+    /// <summary>
+    /// Text columns are at least 255 characters wide.
+    /// </summary>
     public override string ToType(DatabaseTableColumnTypes type, int size) => type switch
     {
-        DatabaseTableColumnTypes.String => $"varchar({size})",
+        DatabaseTableColumnTypes.String => $"varchar({Math.Max(size, 255)})",
         DatabaseTableColumnTypes.Integer => "integer",
         DatabaseTableColumnTypes.Float => "double precision",
         DatabaseTableColumnTypes.Date => "timestamp",
