@@ -32,7 +32,10 @@ public static class CollectionExtensions
 	/// </summary>
 	public static TValue Get<TKey, TValue>(this IDictionary<TKey, TValue> values, TKey key) => values.TryGetValue(key, out var value) ? value : default;
 
-	public static string Get(this Dictionary<string, string> values, string key) => values.Get<string, string>(key);
+	/// <summary>
+	/// A missing key gives an empty string, the same as a stored empty value.
+	/// </summary>
+	public static string Get(this Dictionary<string, string> values, string key) => values.Get<string, string>(key) ?? string.Empty;
 
 	/// <summary>
 	/// The value of the key converted to T; a TimeSpan is read from its total seconds.

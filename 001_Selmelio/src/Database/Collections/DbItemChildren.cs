@@ -128,6 +128,12 @@ public class DbItemChildren<TParent, TMaster, T, TModel>
     public class DbItemsLookup<TKey> : Selmelio.Database.Collections.DbItemsLookup<TKey, T>
     {
         private DbItemChildren<TParent, TMaster, T, TModel> Master { get; }
+
+        public DbItemsLookup(DbItemChildren<TParent, TMaster, T, TModel> master, string key) : base(master.Master.Table, key, master.Master.CreateInstance)
+        {
+            Master = master;
+        }
+
         protected override Dictionary<string, string> GetQuery(string v)
         {
             return new Dictionary<string, string>

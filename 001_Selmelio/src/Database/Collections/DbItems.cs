@@ -26,7 +26,7 @@ public abstract class DbItems
         Hooks._OnInstantiated(this);
     }
 
-    public DatabaseTable Table { get; }
+    public Ado.DatabaseTable Table { get; }
 }
 
 public class DbItems<T, TModel> : DbItems where T : DbItem where TModel : DbItemData<T>
@@ -46,7 +46,7 @@ public class DbItems<T, TModel> : DbItems where T : DbItem where TModel : DbItem
     public ConcurrentDictionary<int, T> All()
     {
         var dictionary = new ConcurrentDictionary<int, T>();
-        foreach (var item in Query(null))
+        foreach (var item in Query((Dictionary<string, string>?)null))
         {
             dictionary.TryAdd(item.Id, item);
         }

@@ -9,7 +9,7 @@ namespace Selmelio.Database.Collections;
 /// </summary>
 public class DbItemsLookup<TKey, TValue> : IDbItemsLookup where TValue : DbItem
 {
-    public DbItemsLookup(DatabaseTable table, string key, Func<Record, TValue> itemInitializer)
+    public DbItemsLookup(Ado.DatabaseTable table, string key, Func<Record, TValue> itemInitializer)
     {
         Table = table;
         Key = key;
@@ -18,7 +18,7 @@ public class DbItemsLookup<TKey, TValue> : IDbItemsLookup where TValue : DbItem
         table.CreateColumnIfNecessary<TKey>(key);
     }
 
-    protected DatabaseTable Table { get; }
+    protected Ado.DatabaseTable Table { get; }
     protected string Key { get; }
     private Func<Record, TValue> ItemInitializer { get; }
     private ConcurrentDictionary<string, TValue> Cache { get; } = [];

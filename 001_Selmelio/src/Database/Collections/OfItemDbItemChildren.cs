@@ -173,7 +173,7 @@ namespace Selmelio.Database.Collections
             InvalidateArrays();
         }
 
-        public partial class DbItemsLookup<TKey> : Database.Collections.DbItemsLookup<TKey, T>
+        public partial class DbItemsLookup<TKey> : Selmelio.Database.Collections.DbItemsLookup<TKey, T>
         {
             OfItemDbItemChildren<TParent, TMaster, T, TModel> Master { get; }
 

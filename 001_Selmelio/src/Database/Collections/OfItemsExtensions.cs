@@ -126,4 +126,15 @@ public static class OfItemsExtensions
 
         return list.ToArray();
     }
+
+    /// <summary>
+    /// The entries of the string dictionaries a model declares, merged into its columns; the
+    /// CustomFields and CustomData of OfItemModel keep their own handling.
+    /// </summary>
+    public static IEnumerable<KeyValuePair<string, string>> GetMergedProperties<T>(this OfItemModel<T> model) where T : OfItem
+    {
+        return model.GetType().PublicProperties().Values
+            .Where(p => p.DeclaringType != typeof(OfItemModel<T>) && typeof(IDictionary<string, string>).IsAssignableFrom(p.PropertyType))
+            .SelectMany(p => (IDictionary<string, string>)p.GetValue(model) ?? new Dictionary<string, string>());
+    }
 }

@@ -1,0 +1,3 @@
+global using System.Collections.Concurrent;
+global using Newtonsoft.Json;
+global using Selmelio.Core;
