@@ -29,7 +29,8 @@ namespace Selmelio.Module.Search
 
         public Relevance Get()
         {
-            if (WordsOf(All).Any(w => Term.ExcludedWords.Any(e => e.IsSameAs(w))))
+            var words = WordsOf(All);
+            if (words.Any(w => Term.ExcludedWords.Any(e => e.IsSameAs(w))))
                 return Relevance.ContainsExcludedWord;
             if (Term.Words.Length == 0)
                 return Relevance.None;
@@ -41,7 +42,6 @@ namespace Selmelio.Module.Search
             if (all != Relevance.None)
                 return all;
 
-            var words = WordsOf(All);
             var found = Term.Words.Count(w => IsFound(w, All));
             var close = Term.IsClosenessEnabled ? Term.Words.Count(w => words.Any(w.IsCloseTo)) : 0;
             if (close > 0 && Term.Words.All(w => IsFound(w, All) || words.Any(w.IsCloseTo)))
