@@ -87,6 +87,21 @@ namespace Google.Cloud.EssentialContacts.V1 {
       return true;
     }
 
+    public override bool Equals(object other) {
+      return Equals(other as Contact);
+    }
+
+    public override int GetHashCode() {
+      int hash = 1;
+      hash ^= Name.GetHashCode();
+      hash ^= Email.GetHashCode();
+      hash ^= notificationCategorySubscriptions_.GetHashCode();
+      hash ^= LanguageTag.GetHashCode();
+      hash ^= ValidationState.GetHashCode();
+      if (ValidateTime != null) hash ^= ValidateTime.GetHashCode();
+      return hash;
+    }
+
     public void WriteTo(pb::CodedOutputStream output) {
       if (Name.Length != 0) {
         output.WriteRawTag(10);
@@ -254,6 +269,18 @@ namespace Google.Cloud.EssentialContacts.V1 {
       return true;
     }
 
+    public override bool Equals(object other) {
+      return Equals(other as ListContactsRequest);
+    }
+
+    public override int GetHashCode() {
+      int hash = 1;
+      hash ^= Parent.GetHashCode();
+      hash ^= PageSize.GetHashCode();
+      hash ^= PageToken.GetHashCode();
+      return hash;
+    }
+
     public void WriteTo(pb::CodedOutputStream output) {
       if (Parent.Length != 0) {
         output.WriteRawTag(10);
@@ -372,6 +399,17 @@ namespace Google.Cloud.EssentialContacts.V1 {
       return true;
     }
 
+    public override bool Equals(object other) {
+      return Equals(other as ListContactsResponse);
+    }
+
+    public override int GetHashCode() {
+      int hash = 1;
+      hash ^= contacts_.GetHashCode();
+      hash ^= NextPageToken.GetHashCode();
+      return hash;
+    }
+
     public void WriteTo(pb::CodedOutputStream output) {
       contacts_.WriteTo(output, _repeated_contacts_codec);
       if (NextPageToken.Length != 0) {
@@ -460,6 +498,16 @@ namespace Google.Cloud.EssentialContacts.V1 {
       return true;
     }
 
+    public override bool Equals(object other) {
+      return Equals(other as GetContactRequest);
+    }
+
+    public override int GetHashCode() {
+      int hash = 1;
+      hash ^= Name.GetHashCode();
+      return hash;
+    }
+
     public void WriteTo(pb::CodedOutputStream output) {
       if (Name.Length != 0) {
         output.WriteRawTag(10);
@@ -539,6 +587,16 @@ namespace Google.Cloud.EssentialContacts.V1 {
       }
       if (Name != other.Name) return false;
       return true;
+    }
+
+    public override bool Equals(object other) {
+      return Equals(other as DeleteContactRequest);
+    }
+
+    public override int GetHashCode() {
+      int hash = 1;
+      hash ^= Name.GetHashCode();
+      return hash;
     }
 
     public void WriteTo(pb::CodedOutputStream output) {
@@ -628,6 +686,17 @@ namespace Google.Cloud.EssentialContacts.V1 {
       if (Parent != other.Parent) return false;
       if (!object.Equals(Contact, other.Contact)) return false;
       return true;
+    }
+
+    public override bool Equals(object other) {
+      return Equals(other as CreateContactRequest);
+    }
+
+    public override int GetHashCode() {
+      int hash = 1;
+      hash ^= Parent.GetHashCode();
+      if (Contact != null) hash ^= Contact.GetHashCode();
+      return hash;
     }
 
     public void WriteTo(pb::CodedOutputStream output) {
@@ -737,6 +806,17 @@ namespace Google.Cloud.EssentialContacts.V1 {
       if (!object.Equals(Contact, other.Contact)) return false;
       if (!object.Equals(UpdateMask, other.UpdateMask)) return false;
       return true;
+    }
+
+    public override bool Equals(object other) {
+      return Equals(other as UpdateContactRequest);
+    }
+
+    public override int GetHashCode() {
+      int hash = 1;
+      if (Contact != null) hash ^= Contact.GetHashCode();
+      if (UpdateMask != null) hash ^= UpdateMask.GetHashCode();
+      return hash;
     }
 
     public void WriteTo(pb::CodedOutputStream output) {
@@ -871,6 +951,19 @@ namespace Google.Cloud.EssentialContacts.V1 {
       return true;
     }
 
+    public override bool Equals(object other) {
+      return Equals(other as ComputeContactsRequest);
+    }
+
+    public override int GetHashCode() {
+      int hash = 1;
+      hash ^= Parent.GetHashCode();
+      hash ^= notificationCategories_.GetHashCode();
+      hash ^= PageSize.GetHashCode();
+      hash ^= PageToken.GetHashCode();
+      return hash;
+    }
+
     public void WriteTo(pb::CodedOutputStream output) {
       if (Parent.Length != 0) {
         output.WriteRawTag(10);
@@ -997,6 +1090,17 @@ namespace Google.Cloud.EssentialContacts.V1 {
       return true;
     }
 
+    public override bool Equals(object other) {
+      return Equals(other as ComputeContactsResponse);
+    }
+
+    public override int GetHashCode() {
+      int hash = 1;
+      hash ^= contacts_.GetHashCode();
+      hash ^= NextPageToken.GetHashCode();
+      return hash;
+    }
+
     public void WriteTo(pb::CodedOutputStream output) {
       contacts_.WriteTo(output, _repeated_contacts_codec);
       if (NextPageToken.Length != 0) {
@@ -1100,6 +1204,18 @@ namespace Google.Cloud.EssentialContacts.V1 {
       if (Resource != other.Resource) return false;
       if (NotificationCategory != other.NotificationCategory) return false;
       return true;
+    }
+
+    public override bool Equals(object other) {
+      return Equals(other as SendTestMessageRequest);
+    }
+
+    public override int GetHashCode() {
+      int hash = 1;
+      hash ^= contacts_.GetHashCode();
+      hash ^= Resource.GetHashCode();
+      hash ^= NotificationCategory.GetHashCode();
+      return hash;
     }
 
     public void WriteTo(pb::CodedOutputStream output) {

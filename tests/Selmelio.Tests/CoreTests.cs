@@ -45,6 +45,7 @@ public class CoreTests
 		Assert.Equal(12.35, 12.37.PennyRound(), 6);
 		Assert.Equal(12.40, 12.38.PennyRound(), 6);
 		Assert.Equal("12.50", 12.499.ToMoneyFormat());
+		Assert.Equal("1,234.568", 1234.5678.ToMoneyFormat(true, 3));
 	}
 
 	class Items : RefreshableDictionaryCache<int, List<string>>

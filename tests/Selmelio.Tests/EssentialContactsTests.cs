@@ -21,6 +21,7 @@ public class EssentialContactsTests
 		contact.NotificationCategorySubscriptions.Add(new[] { NotificationCategory.Unspecified, (NotificationCategory)3 });
 		var parsed = Contact.Parser.ParseFrom(contact.ToByteArray());
 		Assert.Equal(contact, parsed);
+		Assert.Equal(2, new object[] { contact, parsed, new UpdateContactRequest { Contact = contact }, new UpdateContactRequest { Contact = parsed } }.Distinct().Count());
 		Assert.Equal(2, parsed.NotificationCategorySubscriptions.Count);
 		Assert.Equal(contact.ValidateTime, parsed.ValidateTime);
 	}

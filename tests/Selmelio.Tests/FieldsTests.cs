@@ -9,6 +9,7 @@ namespace Selmelio.Tests;
 public class FieldsTests
 {
 	public enum Size { Small, Large, Medium }
+	public enum Grade { Low = 1, Medium = 2, Default = 2, High = 3 }
 
 	[Fact]
 	public void FieldsSerializeToTheFormJson()
@@ -39,6 +40,7 @@ public class FieldsTests
 		Assert.Equal("2", sizes.Value);
 		Assert.Equal(new[] { ("Large", "1"), ("Medium", "2"), ("Small", "0") }, sizes.Options.Select(o => (o.Label, o.Value)));
 		Assert.Null(SelectField.New<Size>("size", "Size?").Value);
+		Assert.Equal(new[] { "1", "2", "3" }, SelectField.New<Grade>("grade", "Grade?").Options.Select(o => o.Value).Order());
 		Assert.Equal(InputFieldTypes.Select, new SelectField(new Input { Type = InputFieldTypes.Text, Variable = "v" }).Type);
 	}
 }

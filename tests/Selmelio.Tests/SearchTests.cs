@@ -35,6 +35,8 @@ public class SearchTests
 		Assert.Equal(new[] { "green" }, excluding.ExcludedWords);
 		Assert.Equal(Relevance.ContainsExcludedWord, excluding.GetRelevance(Item("Apple", "green fruit")));
 		Assert.Equal(Relevance.PrimaryExactMatch, excluding.GetRelevance(Item("Apple", "red fruit")));
+		Assert.Equal(Relevance.ContainsExcludedWord, excluding.GetRelevance(Item("Apple", "green, crisp")));
+		Assert.Equal(Relevance.PrimaryExactMatch, new Term("Apple, red").GetRelevance(Item("Apple, red")));
 	}
 
 	[Fact]

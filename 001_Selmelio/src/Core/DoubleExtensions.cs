@@ -19,7 +19,7 @@ namespace Selmelio.Core
 		public static string ToMoneyFormat( this double value, bool withCommas, int digits )
 		{
 			if(withCommas)
-				return $"{System.Math.Round((decimal)value, digits):n}";
+				return System.Math.Round((decimal)value, digits).ToString($"N{digits}");
 			return value.ToMoneyFormat(digits);
 		}
 		/// <summary>

@@ -76,5 +76,5 @@ public static class StringExtensions
 	/// <summary>
 	/// Enum values and their labels.
 	/// </summary>
-	public static Dictionary<int, string> ToEnumLabelDictionary<T>() where T : Enum => Enum.GetValues(typeof(T)).Cast<T>().ToDictionary(v => v.ToEnumValue(), v => v.ToName());
+	public static Dictionary<int, string> ToEnumLabelDictionary<T>() where T : Enum => Enum.GetValues(typeof(T)).Cast<T>().Distinct().ToDictionary(v => v.ToEnumValue(), v => v.ToName());
 }

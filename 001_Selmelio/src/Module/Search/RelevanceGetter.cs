@@ -23,7 +23,7 @@ namespace Selmelio.Module.Search
         private string[] All { get; }
         private string Text { get; }
 
-        private static string[] Clean(string[] phrases) => (phrases ?? new string[0]).Where(p => !p.IsEmpty()).Select(p => p.Trim().ToLower()).ToArray();
+        private string[] Clean(string[] phrases) => (phrases ?? new string[0]).Where(p => !p.IsEmpty()).Select(p => (Term.StripPunctuation ? p.StripPunctuation() : p).Trim().ToLower()).ToArray();
 
         private static string[] WordsOf(string[] phrases) => phrases.SelectMany(p => p.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
 
