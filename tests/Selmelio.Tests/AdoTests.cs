@@ -37,9 +37,9 @@ public class AdoTests
 		Assert.True(db.GetColumns(name, out var columns, out error), error);
 		var title = columns.Single(c => c.Name == "title");
 		Assert.Equal((DatabaseTableColumnTypes.String, 255), (title.Type, title.Size));
-		Assert.True(db.ChangeColumnSize(table, title, 500, out error), error);
+		Assert.True(db.ChangeColumnSize(table, title, 120, out error), error);
 		db.GetColumns(name, out columns, out _);
-		Assert.Equal(500, columns.Single(c => c.Name == "title").Size);
+		Assert.Equal(120, columns.Single(c => c.Name == "title").Size);
 		Assert.Equal(DatabaseTableColumnTypes.Integer, columns.Single(c => c.Name == "rank").Type);
 
 		Assert.True(table.Delete(record, out error), error);

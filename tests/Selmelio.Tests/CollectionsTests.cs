@@ -158,6 +158,7 @@ public class CollectionsTests
 		var baskets = new Baskets(db, NewName("ofb_"));
 		var fruits = new Fruits(db, NewName("off_"));
 		var basket = baskets.Create(new BasketModel { Name = "basket" });
+		Assert.Same(basket, baskets.All[basket.Id]);
 		var inBasket = new BasketFruits(basket, fruits);
 		Assert.Empty(inBasket.All);
 

@@ -28,6 +28,7 @@ public class CoreTests
 		Assert.Equal(32, Converters.ContactHash("A", "B", "1", "2", "C", "ON", "CA").Length);
 		Assert.Null(((object)null).ToNullableString());
 		Assert.Equal("1", DayOfWeek.Monday.ToNullableString());
+		Assert.Equal(new Dictionary<string, string> { { "name", "mug" }, { "tint", "1" } }, new { Name = "mug", Tint = Colour.Blue }.ToDictionary());
 	}
 
 	[Fact]

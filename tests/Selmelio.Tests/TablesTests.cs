@@ -16,6 +16,7 @@ public class TablesTests
 		var db = NewDatabase();
 		var name = NewName("tbl_");
 		Assert.True(db.Tables.Create(name, new() { { "name", DatabaseTableColumnTypes.String }, { "rank", DatabaseTableColumnTypes.Integer } }, out var table, out var error), error);
+		Assert.Same(table, db.Tables.Get(name));
 		Assert.True(table.IsEmpty());
 
 		var notices = new List<DatabaseTableRecordCallbackTypes>();

@@ -312,12 +312,13 @@ namespace Selmelio.Core
             var dictionary = new Dictionary<string, string>();
 
             // Only public properties whose types pass IsStringable are included. Each value is
-            // converted with ToString from this class.
+            // converted with ToString from this class, an enum to its number.
             foreach(var each in obj.GetType().PublicProperties().Where(pair => pair.Value.PropertyType.IsStringable()))
             {
                 // Set is used for each property name as it is encountered, so the dictionary ends
                 // up with one entry per key.
-                dictionary.Set(each.Key, ToString(each.Value.GetValue(obj)));
+                var value = each.Value.GetValue(obj);
+                dictionary.Set(each.Key, value is Enum ? value.ToNullableString() : ToString(value));
             }
 
             return dictionary;

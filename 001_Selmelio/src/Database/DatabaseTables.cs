@@ -113,7 +113,7 @@ namespace Selmelio.Database
             if (Database.Execute(Database.CreateTableStatement(tableData.Name, tableData.Columns.ToArray()), out errorMessage))
             {
                 table = new DatabaseTable<TConnection, TCommand, TReader>(Database, tableData) { IsNewlyCreated = true };
-                All.TryAdd(tableData.Name.ToLower(), table);
+                table = All.GetOrAdd(tableData.Name.ToLower(), table);
                 return true;
             }
 
@@ -130,7 +130,7 @@ namespace Selmelio.Database
             }
 
             table = new DatabaseTable<TConnection, TCommand, TReader>(Database, tableData) { IsNewlyCreated = true };
-            All.TryAdd(tableData.Name.ToLower(), table);
+            table = All.GetOrAdd(tableData.Name.ToLower(), table);
             return true;
         }
 

@@ -54,11 +54,11 @@ public class PostgreSQL : Database<NpgsqlConnection, NpgsqlCommand>
     }
 
     /// <summary>
-    /// Text columns are at least 255 characters wide.
+    /// Text columns are 255 characters wide where no size is given.
     /// </summary>
     public override string ToType(DatabaseTableColumnTypes type, int size) => type switch
     {
-        DatabaseTableColumnTypes.String => $"varchar({Math.Max(size, 255)})",
+        DatabaseTableColumnTypes.String => $"varchar({(size > 0 ? size : 255)})",
         DatabaseTableColumnTypes.Integer => "integer",
         DatabaseTableColumnTypes.Float => "double precision",
         DatabaseTableColumnTypes.Date => "timestamp",

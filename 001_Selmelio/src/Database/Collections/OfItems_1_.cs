@@ -55,6 +55,8 @@ namespace Selmelio.Database.Collections
         /// </summary>
         public T Create(Dictionary<string, string> values)
         {
+            // All is read before the insert, so the created item is the one that All keeps.
+            _ = All;
             if (!Table.Insert(values, out var record, out var errorMessage))
             {
                 Table.Log($"Error creating item because {errorMessage}");
