@@ -3,9 +3,11 @@
 // SOLRIVAN_STUB_PORT gives, and takes the key that SOLRIVAN_API_KEY gives in X-Authorization.
 // - a wrong key: status ERROR with a message
 // - a multipart upload (field "bilddatei"): the file is kept in memory and its code is the data
-// - a request with an uploadCode: the bytes of that upload
+// - a request with an uploadCode in the query or the form, or the action "download" with one in
+//   the posted "data" JSON: the bytes of that upload
 // - any other action: the posted "data" JSON is the data
 using System.Collections.Concurrent;
+using System.Text.Json.Nodes;
 
 var port = Environment.GetEnvironmentVariable("SOLRIVAN_STUB_PORT") ?? "5099";
 var apiKey = Environment.GetEnvironmentVariable("SOLRIVAN_API_KEY") ?? "stub-key";
@@ -30,11 +32,12 @@ app.Map("/apiv1/", async (HttpRequest request) =>
 		return Results.Json(new { status = "OK", message = "", data = new { uploadCode = code } });
 	}
 
-	string uploadCode = request.Query["uploadCode"].FirstOrDefault() ?? form?["uploadCode"].FirstOrDefault();
+	string data = form?["data"].FirstOrDefault();
+	string uploadCode = request.Query["uploadCode"].FirstOrDefault() ?? form?["uploadCode"].FirstOrDefault()
+		?? (request.Query["action"] == "download" && !string.IsNullOrEmpty(data) ? JsonNode.Parse(data, new() { PropertyNameCaseInsensitive = true })?["uploadCode"]?.GetValue<string>() : null);
 	if (uploadCode != null)
 		return uploads.TryGetValue(uploadCode, out var stored) ? Results.Bytes(stored) : Results.Json(new { status = "ERROR", message = "no upload " + uploadCode });
 
-	string data = form?["data"].FirstOrDefault();
 	if (string.IsNullOrEmpty(data))
 		return Results.Json(new { status = "ERROR", message = $"no data posted for action {request.Query["action"]}" });
 	return Results.Text($"{{\"status\":\"OK\",\"message\":\"\",\"data\":{data}}}", "application/json");

@@ -35,7 +35,12 @@ public class HttpTests
 	[Fact]
 	public void FileDownloaderSavesOnceAndFailsWhenTargetExists()
 	{
-		using var listener = new LocalListener((r, body) => (200, "content " + r.QueryString["id"]));
+		using var listener = new LocalListener((r, body) => r.Url.AbsolutePath switch
+		{
+			"/slow" => (200, Task.Delay(2000).ContinueWith(_ => "late").Result),
+			"/big" => (200, new string('b', 1000)),
+			_ => (200, "content " + r.QueryString["id"]),
+		});
 		var target = new FileInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "file.txt"));
 		var downloader = new FileDownloader(listener.Url + "get?x=1", target) { QueryString = new() { { "id", "7" } } };
 		Assert.True(downloader.Download(out var error), error);
@@ -43,6 +48,11 @@ public class HttpTests
 
 		Assert.False(FileDownloader.DownloadFile(listener.Url + "get?x=1", target, pct => { }, out error));
 		Assert.Contains("exists", error);
+
+		var reports = new List<double>();
+		Assert.True(FileDownloader.DownloadFile(listener.Url + "big", new FileInfo(Path.Combine(target.DirectoryName, "big.txt")), reports.Add, out error), error);
+		Assert.Equal(Enumerable.Range(1, 10).Select(i => i * 10.0), reports);
+		Assert.False(new FileDownloader(listener.Url + "slow", new FileInfo(Path.Combine(target.DirectoryName, "slow.txt"))) { TimeoutInSeconds = 1 }.Download(out error));
 		target.Directory.Delete(true);
 	}
 
@@ -55,6 +65,16 @@ public class HttpTests
 		Assert.Equal(3, shell.ExitCode);
 		Assert.Equal(new[] { "one", "two" }, lines.OrderBy(l => l));
 		Assert.False(new Shell("no-such-program", "").Execute(out error));
+		var tools = Directory.CreateTempSubdirectory().CreateSubdirectory("my tools");
+		var script = Path.Combine(tools.FullName, "run.sh");
+		File.WriteAllText(script, "#!/bin/sh\necho ran\nexit 4\n");
+		File.SetUnixFileMode(script, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+		lines.Clear();
+		var spaced = new Shell(script, "") { Output = lines.Add };
+		Assert.True(spaced.Execute(out error), error);
+		Assert.Equal(4, spaced.ExitCode);
+		Assert.Equal(new[] { "ran" }, lines);
+		tools.Parent.Delete(true);
 
 		var root = Directory.CreateTempSubdirectory();
 		var source = root.CreateSubdirectory("source");
@@ -146,6 +166,15 @@ public class HttpTests
 		Assert.True(download.Download(ServerUrl, ApiKey, target, pct => { }, out error), error);
 		Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(target.FullName));
 		target.Delete();
+		var posted = new SolriVanAPIRequest(ServerUrl, ApiKey, "download", new Module.Do.Responses.UploadFile.Response { UploadCode = saved.UploadCode });
+		Assert.True(posted.Download(ServerUrl, ApiKey, target, pct => { }, out error), error);
+		Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(target.FullName));
+		target.Delete();
+		Assert.False(posted.Download(ServerUrl, "wrong-key", target, pct => { }, out error));
+		Assert.Equal("invalid api key", error);
+		Assert.False(File.Exists(target.FullName));
+		Assert.False(new SolriVanAPIUploadRequest<SolriVanUploadRequest, SolriVanUploadRequest>("http://127.0.0.1:1", ApiKey, "save", upload).Send(out _, out error));
+		Assert.StartsWith("upload file failed because", error);
 
 		Assert.True(new SolriVanAPIRequest<Module.Do.Responses.UploadFile.Response>(ServerUrl, ApiKey, "upload").Upload(new byte[] { 4 }, "g.bin", out var uploaded, out error), error);
 		Assert.False(uploaded.UploadCode.IsEmpty());

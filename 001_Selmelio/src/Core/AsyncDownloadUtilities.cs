@@ -135,15 +135,30 @@ namespace Selmelio.Core {
             if(QueryString != null)
                 foreach (var kvp in QueryString) theUrl = theUrl + "&" + kvp.Key + "=" + kvp.Value.Escape();
 
-            using(var client = new HttpClient())
-            using(var response = await WithHeaders(client).GetAsync(theUrl)) { 
+            // A POST sends the Post values as a form, as Curl does.
+            using(var client = new HttpClient() { Timeout = TimeSpan.FromSeconds(TimeoutInSeconds) }) {
+                var sent = await WithHeaders(client).GetResponseMessage(Method, theUrl, Post?.Select(p => p.Key + "=" + p.Value.Escape()).Join("&") ?? "", PostContentType);
+                if(!sent) return new AsyncResult<FileInfo>(sent.ErrorMessage);
+                using var response = sent.Data;
+                // The SolriVan server answers a failed request with its JSON reply, which is not the file.
+                if(IsSolriVanServer && response.Content.Headers.ContentType?.MediaType == "application/json" && !SolriVanAPIResponse.IsSuccessful(await response.Content.ReadAsStringAsync(), out var error))
+                    return new AsyncResult<FileInfo>(error);
                 Target.EnsureFolderExists();
              
                 try {
                     // With FileMode.CreateNew the download fails if the target file already
                     // exists, and that failure comes back as the error message.
-                    using(var binaryFile = new FileStream(Target.FullName, FileMode.CreateNew)) {
-                        await response.Content.CopyToAsync(binaryFile);
+                    using(var binaryFile = new FileStream(Target.FullName, FileMode.CreateNew))
+                    using(var body = await response.Content.ReadAsStreamAsync()) {
+                        // A hundredth of the reply at a time at most, so each whole percentage is reported.
+                        var length = response.Content.Headers.ContentLength ?? 0;
+                        var buffer = new byte[length > 0 ? Math.Clamp(length / 100, 1, 81920) : 81920];
+                        long copied = 0;
+                        for(int read; (read = await body.ReadAsync(buffer)) > 0;) {
+                            await binaryFile.WriteAsync(buffer.AsMemory(0, read));
+                            copied += read;
+                            if(length > 0) OnProgress((int)(copied * 100 / length));
+                        }
                     }
                     // Refresh updates the cached FileInfo so its length and existence match the
                     // new file.

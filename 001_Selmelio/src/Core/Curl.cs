@@ -370,18 +370,26 @@ namespace Selmelio.Core
 
 		public async Task<AsyncResult<CurlResponse>> Upload(byte[] image, string fileName)
 		{
-            // Headers, such as the authorization key, and Timeout are applied as for Execute.
-            using var client = CreateRequest();
+			try
+			{
+				// Headers, such as the authorization key, and Timeout are applied as for Execute.
+				using var client = CreateRequest();
 
-            string boundary = "Upload----" + DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
-			using var content = new MultipartFormDataContent(boundary);
-			// The file is sent under the form field "bilddatei".
-			content.Add(new StreamContent(new MemoryStream(image)), "bilddatei", fileName);
+				string boundary = "Upload----" + DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
+				using var content = new MultipartFormDataContent(boundary);
+				// The file is sent under the form field "bilddatei".
+				content.Add(new StreamContent(new MemoryStream(image)), "bilddatei", fileName);
 
-			using var message = await client.PostAsync(Url, content);
+				using var message = await client.PostAsync(Url, content);
 
-			var val = await CurlResponse.New(message, false);
-			return new AsyncResult<CurlResponse>(val);
+				var val = await CurlResponse.New(message, false);
+				return new AsyncResult<CurlResponse>(val);
+			}
+			catch (Exception ex)
+			{
+				// A request that fails, such as one to a server that can't be reached, is reported as Execute reports it.
+				return new AsyncResult<CurlResponse>(ex.Message);
+			}
 		}
 
 		public bool Upload(byte[] binaryData, string fileName, out CurlResponse response, out string errorMessage)

@@ -63,7 +63,7 @@ namespace Selmelio.Core
 
                 var psi = new ProcessStartInfo
                 {
-                    FileName = Exe,
+                    FileName = Exe.Trim('"'), // .NET quotes the file name itself where the platform needs it
                     CreateNoWindow = CreateNoWindow,
                     UseShellExecute = UseShellExecute, // if useshell = true, windows will open new window, controls won't be captured
                     RedirectStandardOutput = IsStandardOutputEnabled,
