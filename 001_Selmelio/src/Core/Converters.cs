@@ -49,7 +49,10 @@ namespace Selmelio.Core
 
         public static bool ToBoolean(dynamic value) => TypeConverters.TypeConverters.To<bool>(value);
 
-        public static string ToString(dynamic value) => TypeConverters.TypeConverters.To<string>(value);
+        /// <summary>
+        /// An enum has no TypeConverter and is written as its number, as ToNullableString writes it.
+        /// </summary>
+        public static string ToString(dynamic value) => value is Enum ? ToNullableString(value) : TypeConverters.TypeConverters.To<string>(value);
 
         public static DateTime ToDateTime(dynamic value) => TypeConverters.TypeConverters.To<DateTime>(value);
 
@@ -312,13 +315,12 @@ namespace Selmelio.Core
             var dictionary = new Dictionary<string, string>();
 
             // Only public properties whose types pass IsStringable are included. Each value is
-            // converted with ToString from this class, an enum to its number.
+            // converted with ToString from this class.
             foreach(var each in obj.GetType().PublicProperties().Where(pair => pair.Value.PropertyType.IsStringable()))
             {
                 // Set is used for each property name as it is encountered, so the dictionary ends
                 // up with one entry per key.
-                var value = each.Value.GetValue(obj);
-                dictionary.Set(each.Key, value is Enum ? value.ToNullableString() : ToString(value));
+                dictionary.Set(each.Key, ToString(each.Value.GetValue(obj)));
             }
 
             return dictionary;
