@@ -18,6 +18,10 @@ public class CoreTests
 		Assert.Equal(12, Converters.To<int>("12"));
 		Assert.Equal(new[] { 1, 2 }, Converters.ToIntegerArray("1,2"));
 		Assert.Equal(new[] { "a", " b" }, Converters.ToStringArray("a, b"));
+		Assert.Equal(1.5m, Converters.To<decimal>("1.5"));
+		Assert.Equal(2.5f, Converters.To<float>("2.5"));
+		Assert.True(Converters.IsSerializableArray(new[] { 1 }));
+		Assert.True("text".IsSerializable());
 		Assert.True(Converters.ToBoolean("yes"));
 		Assert.False(Converters.ToBoolean("0"));
 		Assert.Equal(new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Utc), Converters.ToDateTime("2024-05-01T10:00:00Z").ToUniversalTime());
@@ -70,6 +74,15 @@ public class CoreTests
 		Assert.Equal(new[] { "a2" }, one);
 		Assert.Equal(new[] { 1, 3 }, first.Keys.OrderBy(k => k));
 
+		var fetches = 0;
+		Items invalidatedWhileFetching = null;
+		invalidatedWhileFetching = new Items(() => { if (++fetches == 2) invalidatedWhileFetching.Invalidate(); return new ConcurrentDictionary<int, List<string>>(); });
+		_ = invalidatedWhileFetching.Value;
+		invalidatedWhileFetching.Invalidate();
+		_ = invalidatedWhileFetching.Value;
+		_ = invalidatedWhileFetching.Value;
+		Assert.Equal(3, fetches);
+
 		var calls = 0;
 		var cached = new Cached<int>(() => ++calls);
 		Assert.Equal(1, cached.Value);
@@ -95,11 +108,14 @@ public class CoreTests
 		Assert.Contains("failed to Copy", fail.ToString());
 		Assert.Equal("b", File.ReadAllText(Path.Combine(target.FullName, "sub", "b.txt")));
 		Assert.Single(source.CompareWith(target).ExtraFiles);
+		Assert.Equal(3, source.CopyTo(source.CreateSubdirectory("copy"), out fails));
 
 		var file = new FileInfo(Path.Combine(root.FullName, "deep", "c.txt"));
 		Assert.True(file.Write("one\ntwo"));
 		Assert.Equal(new[] { "one", "two" }, file.ToLinesList());
 		Assert.Equal("txt", file.Ext());
+		Assert.Equal("txt", "C.TXT".FileExtension());
+		Assert.Equal("", "folder.d/readme".FileExtension());
 		Assert.Equal("/deep/c.txt", file.ToPublicUrl(root.FullName));
 		Assert.True(file.TryMove(Path.Combine(root.FullName, "moved.txt"), out _));
 		Assert.True(new FileInfo(Path.Combine(root.FullName, "moved.txt")).TryDelete(out _));
@@ -184,8 +200,7 @@ public class CoreTests
 		Assert.Equal("90", data["duration"]);
 		Assert.False(data.ContainsKey("never"));
 		var copy = populator.CreateInstance(data);
-		Assert.Equal(DateTimeExtensions.Never, copy.Never);
-		copy.Never = null;
+		Assert.Null(copy.Never);
 		Assert.Equivalent(item, copy);
 	}
 
@@ -194,6 +209,9 @@ public class CoreTests
 	{
 		// Saturday 27 June 2026 plus two business days lands on Canada Day, so it moves on a day.
 		Assert.Equal(new DateTime(2026, 7, 2), new DateTime(2026, 6, 27).AddBusinessDays(2));
+		// From Wednesday morning four business days step over the weekend; an afternoon starts a day later.
+		Assert.Equal(new DateTime(2026, 6, 23, 9, 0, 0), new DateTime(2026, 6, 17, 9, 0, 0).AddBusinessDays(4));
+		Assert.Equal(new DateTime(2026, 6, 19, 14, 0, 0), new DateTime(2026, 6, 17, 14, 0, 0).AddBusinessDays(1));
 		Assert.True(new DateTime(2026, 4, 3).IsPublicHoliday());   // Good Friday
 		Assert.True(new DateTime(2026, 9, 7).IsPublicHoliday());   // Labour Day
 		Assert.True(new DateTime(2022, 12, 26).IsPublicHoliday()); // Christmas on a Sunday

@@ -20,6 +20,7 @@ public class HttpTests
 		Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
 
 		var post = new Curl(listener.Url + "items").AddBasicAuthorization("user", "pass").AddJsonPost(new { name = "n" });
+		post.Cookies.Add(new Uri(listener.Url), new System.Net.Cookie("session", "abc"));
 		Assert.True(post.Execute(out response, out error), error);
 		Assert.Equal("answer to POST", response.Text);
 
@@ -27,9 +28,11 @@ public class HttpTests
 		Assert.Equal("{\"name\":\"n\"}", listener.Requests[1].Body);
 		Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("user:pass")), listener.Requests[1].Headers["Authorization"]);
 		Assert.StartsWith("application/json", listener.Requests[1].Headers["Content-Type"]);
+		Assert.Equal("session=abc", listener.Requests[1].Headers["Cookie"]);
 
 		Assert.False(new Curl("http://127.0.0.1:1/").Execute(out _, out error));
 		Assert.False(error.IsEmpty());
+		Assert.False(new Curl(listener.Url) { Timeout = 0 }.Execute(out _, out error));
 	}
 
 	[Fact]
@@ -39,6 +42,7 @@ public class HttpTests
 		{
 			"/slow" => (200, Task.Delay(2000).ContinueWith(_ => "late").Result),
 			"/big" => (200, new string('b', 1000)),
+			"/missing" => (404, "not found"),
 			_ => (200, "content " + r.QueryString["id"]),
 		});
 		var target = new FileInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "file.txt"));
@@ -52,6 +56,10 @@ public class HttpTests
 		var reports = new List<double>();
 		Assert.True(FileDownloader.DownloadFile(listener.Url + "big", new FileInfo(Path.Combine(target.DirectoryName, "big.txt")), reports.Add, out error), error);
 		Assert.Equal(Enumerable.Range(1, 10).Select(i => i * 10.0), reports);
+		var missing = new FileInfo(Path.Combine(target.DirectoryName, "missing.txt"));
+		Assert.False(new FileDownloader(listener.Url + "missing", missing).Download(out error));
+		Assert.Contains("404", error);
+		Assert.False(File.Exists(missing.FullName));
 		Assert.False(new FileDownloader(listener.Url + "slow", new FileInfo(Path.Combine(target.DirectoryName, "slow.txt"))) { TimeoutInSeconds = 1 }.Download(out error));
 		target.Directory.Delete(true);
 	}
@@ -64,6 +72,8 @@ public class HttpTests
 		Assert.True(shell.Execute(out var error), error);
 		Assert.Equal(3, shell.ExitCode);
 		Assert.Equal(new[] { "one", "two" }, lines.OrderBy(l => l));
+		Assert.False(shell.Kill(out error));
+		Assert.Contains("could not find the process", error);
 		Assert.False(new Shell("no-such-program", "").Execute(out error));
 		var tools = Directory.CreateTempSubdirectory().CreateSubdirectory("my tools");
 		var script = Path.Combine(tools.FullName, "run.sh");

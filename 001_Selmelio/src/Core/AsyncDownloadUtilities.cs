@@ -143,6 +143,7 @@ namespace Selmelio.Core {
                 // The SolriVan server answers a failed request with its JSON reply, which is not the file.
                 if(IsSolriVanServer && response.Content.Headers.ContentType?.MediaType == "application/json" && !SolriVanAPIResponse.IsSuccessful(await response.Content.ReadAsStringAsync(), out var error))
                     return new AsyncResult<FileInfo>(error);
+                if(!response.IsSuccessStatusCode) return new AsyncResult<FileInfo>("download failed because the server answered " + (int)response.StatusCode + " " + response.ReasonPhrase);
                 Target.EnsureFolderExists();
              
                 try {

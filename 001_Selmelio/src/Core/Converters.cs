@@ -86,9 +86,9 @@ namespace Selmelio.Core
 
             if (value.GetType().IsEnum)
             {
-                // Enums are written as their numeric value, not their name. The unboxing cast to
-                // int only succeeds for enums whose underlying type is int.
-                return ((int)value).ToString();
+                // Enums are written as their numeric value, not their name, whatever their
+                // underlying type.
+                return ((Enum)value).ToString("D");
             }
 
             return ToString(value);
@@ -173,7 +173,7 @@ namespace Selmelio.Core
                 return false;
             }
 
-            return type.GetElementType().IsSerializable();
+            return type.GetElementType().IsSerializable;
         }
         public static bool IsSerializable(this object obj)
         {
@@ -182,7 +182,7 @@ namespace Selmelio.Core
                 return false;
             }
 
-            return obj.GetType().IsSerializable();
+            return obj.GetType().IsSerializable;
         }
 
         public static bool HasInterface(object obj, string hasType)
@@ -249,6 +249,10 @@ namespace Selmelio.Core
                 case "System.String"   : return ((string)value).Split(',');
             }
 
+            // Any other collection, such as a list of strings, gives each item as a string.
+            if (value is System.Collections.IEnumerable items)
+                return items.Cast<object>().Select(i => (string)ToString(i)).ToArray();
+
             try
             {
                 // This only succeeds when the runtime value already converts to string[].
@@ -274,8 +278,7 @@ namespace Selmelio.Core
             if(value.GetType() == typeof(T)) 
                 return (T)value;
 
-            // Target types not listed here, such as float or decimal, go to the cast in the
-            // default branch.
+            // Target types not listed here go to the cast in the default branch.
             switch (typeof(T).FullName)
             {
                 case "System.Int32[]"        : return (T)Converters.ToIntegerArray(value);
@@ -285,6 +288,8 @@ namespace Selmelio.Core
                 // "System.Int64" reaches this branch.
                 case "System.Long"  : return (T)Converters.ToLong(value);
                 case "System.Double" : return (T)Converters.ToDouble(value);
+                case "System.Single" : return (T)Converters.ToFloat(value);
+                case "System.Decimal" : return (T)TypeConverters.TypeConverters.To<decimal>(value);
                 case "System.DateTime"      : return (T)Converters.ToDateTime(value);
                 case "System.DateTimeOffset" : return (T)Converters.ToDateTimeOffset(value);
                 case "System.Boolean"       : return (T)Converters.ToBoolean(value);

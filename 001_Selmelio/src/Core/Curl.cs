@@ -16,9 +16,12 @@ namespace Selmelio.Core
 		//create .net std lib http client on each call to improve SOA architecture
 		private HttpClient HttpClientGetter()
 		{
-			// A new client is made for every request and takes Timeout as it is at that moment, so
-			// a change to Timeout applies from the next call on.
-			return new HttpClient() { Timeout = TimeSpan.FromMilliseconds(Timeout) };
+			// A new client is made for every request and takes Timeout, the proxy, cookies, redirect
+			// and decompression settings as they are at that moment, so a change applies from the
+			// next call on.
+			var handler = new HttpClientHandler() { AllowAutoRedirect = AllowRedirect, CookieContainer = CookieContainer ?? Cookies, AutomaticDecompression = AutomaticDecompression ?? DecompressionMethods.None };
+			if (Proxy != null) handler.Proxy = Proxy;
+			return new HttpClient(handler) { Timeout = TimeSpan.FromMilliseconds(Timeout) };
 		}
 
 		public const string PostContentType = "application/x-www-form-urlencoded";
@@ -151,15 +154,15 @@ namespace Selmelio.Core
             return true;
         }
 
-        public Task<AsyncResult<CurlResponse>> ExecuteAsync()
+        public async Task<AsyncResult<CurlResponse>> ExecuteAsync()
 		{
 			try
 			{
-				return Send();
+				return await Send();
 			}
 			catch (Exception ex)
 			{
-				return Task.FromResult(new AsyncResult<CurlResponse>(ex.Message));
+				return new AsyncResult<CurlResponse>(ex.Message);
 			}
 		}
 

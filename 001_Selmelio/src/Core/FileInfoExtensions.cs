@@ -75,7 +75,7 @@ namespace Selmelio.Core
 			if( !file.Exists )
 				return @"";
 			string ret = string.Empty;
-			using( System.IO.FileStream f = new System.IO.FileStream( file.FullName, System.IO.FileMode.Open ) )
+			using( System.IO.FileStream f = new System.IO.FileStream( file.FullName, System.IO.FileMode.Open, System.IO.FileAccess.Read ) )
 				using( System.IO.BinaryReader r = new System.IO.BinaryReader( f ) )
 					ret = System.Convert.ToBase64String( r.ReadBytes( System.Convert.ToInt32( f.Length ) ) );
 			return ret;
@@ -113,7 +113,7 @@ namespace Selmelio.Core
 		{
 			byte[] buffer = null;
 			if( System.IO.File.Exists( file.FullName ) )
-				using( System.IO.FileStream fs = new System.IO.FileStream( file.FullName, System.IO.FileMode.Open ) )
+				using( System.IO.FileStream fs = new System.IO.FileStream( file.FullName, System.IO.FileMode.Open, System.IO.FileAccess.Read ) )
 					buffer = new System.IO.BinaryReader( fs ).ReadBytes( System.Convert.ToInt32( fs.Length ) );
 			else
 				return buffer;

@@ -6,13 +6,13 @@ namespace Selmelio.Core
 	{
 		public static string FileExtension( this string localUrl )
 		{
-			return localUrl.ToLower().Split( '.' ).LastOrDefault().OrDefault( string.Empty );
+			return System.IO.Path.GetExtension( localUrl ).ToLower().TrimStart( '.' );
 		}
 		public static byte[] ReadBinary(string localUrl)
 		{
 			byte[] buffer = null;
 			if( System.IO.File.Exists( localUrl ) )
-				using( System.IO.FileStream fs = new System.IO.FileStream( localUrl, System.IO.FileMode.Open ) )
+				using( System.IO.FileStream fs = new System.IO.FileStream( localUrl, System.IO.FileMode.Open, System.IO.FileAccess.Read ) )
 					buffer = new System.IO.BinaryReader( fs ).ReadBytes(System.Convert.ToInt32(fs.Length));
 			return buffer;
 		}
@@ -46,7 +46,8 @@ namespace Selmelio.Core
 			System.Collections.Generic.List<FileCopyFail> copiedFails = new System.Collections.Generic.List<FileCopyFail>();
 
 			// The listings are materialised before copying, so copying into a target nested inside
-			// the source does not enumerate the new files during this pass.
+			// the source does not enumerate the new files during this pass, and the target folder
+			// itself is not copied into itself.
 			var sourceFiles = source.EnumerateFiles().ToArray();
 			foreach (System.IO.FileInfo fi in sourceFiles)
 			{
@@ -61,7 +62,7 @@ namespace Selmelio.Core
 					copiedFails.Add(new FileCopyFail(fi, targetPath, ex));
 				}
 			}
-			foreach (System.IO.DirectoryInfo diSourceSubDir in source.EnumerateDirectories().ToArray())
+			foreach (System.IO.DirectoryInfo diSourceSubDir in source.EnumerateDirectories().Where(d => d.FullName != System.IO.Path.TrimEndingDirectorySeparator(target.FullName)).ToArray())
 			{
 				System.IO.DirectoryInfo nextTargetSubDir = new System.IO.DirectoryInfo(System.IO.Path.Combine(target.FullName, diSourceSubDir.Name));
 				if (!nextTargetSubDir.Exists)

@@ -47,7 +47,7 @@ namespace Selmelio.Core
             {
                 offset += 1;
             }
-            else if (DateTime.Now.Hour > 12)
+            else if (date.Hour > 12)
             {
                 // process after noon becomes next day
                 offset += 1;
@@ -58,7 +58,13 @@ namespace Selmelio.Core
                 }
             }
 
-            date = date.AddDays(days + offset);
+            // Weekend days inside the span are not business days, so only weekdays are counted.
+            date = date.AddDays(offset);
+            for (var added = 0; added < days;)
+            {
+                date = date.AddDays(1);
+                if (date.DayOfWeek != DayOfWeek.Saturday && date.DayOfWeek != DayOfWeek.Sunday) added++;
+            }
             if (date.DayOfWeek == DayOfWeek.Saturday) date = date.AddDays(2);
             if (date.DayOfWeek == DayOfWeek.Sunday) date = date.AddDays(1);
 

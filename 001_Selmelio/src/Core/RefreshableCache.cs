@@ -21,11 +21,11 @@ namespace Selmelio.Core{
 
         public T Value {
             get {
-                // An invalidated value is refreshed here outside the lock, so two readers may run
-                // Refresher at the same time.
+                // An invalidated value is refreshed under the lock, so one reader at a time runs
+                // Refresher.
                 if(IsValueCreated) {
                     if(IsInvalidated)
-                        return Refresher();
+                        lock (ValueLocker) return IsInvalidated ? Refresher() : _Value;
                     return _Value;
                 }
 
@@ -54,8 +54,9 @@ namespace Selmelio.Core{
         }
 
         private T Refresher() {
-            Merge(this._Value, this._Getter());
+            // Cleared first, so an Invalidate that comes while fetching is kept for the next read.
             this.IsInvalidated = false;
+            Merge(this._Value, this._Getter());
 
             return _Value;
         }

@@ -136,7 +136,9 @@ namespace Selmelio.Core
                 return false;
             }
 
-            var process = Process.GetProcessById(ProcessId.Value);
+            // A process that has already exited is not found, and the lookup throws.
+            Process process;
+            try { process = Process.GetProcessById(ProcessId.Value); } catch (ArgumentException) { process = null; }
             if (process == null)
             {
                 errorMessage = "could not kill the process because could not find the process";

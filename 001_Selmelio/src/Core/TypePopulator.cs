@@ -42,7 +42,7 @@ namespace Selmelio.Core
 
         /// <summary>
         /// Nullable types share the non-nullable handlers, since the boxed value SetValue receives
-        /// fits either property type.
+        /// fits either property type; a missing or empty key sets them to null instead.
         /// </summary>
         Dictionary<Type, Action<Dictionary<string, string>, string, PropertyInfo, T>> TypeMappingsGetter()
         {
@@ -94,7 +94,13 @@ namespace Selmelio.Core
 
                 // key and props are fresh locals per iteration, so each lambda captures its own
                 // property rather than the last one.
-                list.Add((record, item) => mapping(record, key, props, item));
+                var nullable = Nullable.GetUnderlyingType(props.PropertyType) != null;
+                list.Add((record, item) => {
+                    if (nullable && record.Get(key).IsEmpty())
+                        props.SetValue(item, null);
+                    else
+                        mapping(record, key, props, item);
+                });
             }
 
             return list.ToArray();

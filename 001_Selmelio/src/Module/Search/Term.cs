@@ -9,7 +9,8 @@ namespace Selmelio.Module.Search
     {
         public Term(string term, bool enableCloseMatches) : this(term)
         {
-            IsClosenessEnabled = enableCloseMatches;
+            // A tilde in the text keeps close matching on.
+            IsClosenessEnabled |= enableCloseMatches;
         }
 
         public Term(string term) : this(term, 2)
