@@ -21,8 +21,11 @@ public class TablesTests
 
 		var notices = new List<DatabaseTableRecordCallbackTypes>();
 		table.Subscribe(n => notices.Add(n.Type));
+		var created = new List<int>();
+		db.OnCreate = u => created.Add(u.Id);
 		Assert.True(table.Records.Insert(new() { { "name", "first" }, { "rank", "1" } }, TableInsertOptions.Default, out var first, out error), error);
 		Assert.True(table.Insert(new() { { "name", "second" }, { "rank", "2" } }, out var second, out error), error);
+		Assert.Equal(new[] { first.Id, second.Id }, created);
 		Assert.False(table.IsEmpty());
 		Assert.Equal("second", Assert.Single(table.Query(new Dictionary<string, string> { { "rank", "2" } })).Get("name"));
 		Assert.Equal(new[] { "second", "first" }, table.Query(null, "rank desc", null).Select(r => r.Get("name")));
@@ -33,6 +36,13 @@ public class TablesTests
 		Assert.True(table.Records.Get(first.Id, out var again));
 		Assert.Equal("first", again.Get("name"));
 
+		// A value the column can't hold fails the update, and the row keeps its values.
+		db.Execute($"alter table {name} add code uuid", out _);
+		Assert.True(NewDatabase().Tables.Get(name).Records.Get(first.Id, out var withCode));
+		Assert.False(withCode.Update(new() { { "code", "not a uuid" }, { "rank", "8" } }, out error));
+		first.Refresh();
+		Assert.Equal(7, first.Get<int>("rank"));
+
 		// a flex insert adds the missing column and widens the text column
 		var longName = new string('n', 300);
 		Assert.False(table.Insert(new() { { "name", longName } }, out _, out _));
@@ -42,6 +52,9 @@ public class TablesTests
 		Assert.Equal(301, nameColumn.Size);
 		var third = Assert.Single(table.Query(new Dictionary<string, string> { { "colour", "red" } }));
 		Assert.Equal(longName, third.Get("name"));
+		Assert.False(table.InsertQuick(new Dictionary<string, string> { { "bad name", "x" } }, out error));
+		Assert.Contains("Columns.Ensure failed", error);
+		Assert.False(table.Columns.Ensure(new Dictionary<string, string> { { "bad name", "x" } }, out _));
 
 		Assert.True(table.CreateIndex("ix_" + name, new[] { "rank" }, out error), error);
 		Assert.Equal(1, db.ExecuteScalar($"select count(*) from pg_indexes where indexname = 'ix_{name}'", out _));

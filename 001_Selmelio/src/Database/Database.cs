@@ -97,7 +97,11 @@ namespace Selmelio.Database
                 sql = sql.AddToList($"{set} = @p{set}", ", ");
                 if (!table.Columns.Contains(set))
                 {
-                    table.Columns.GetOrCreate(set, out var column, out var error);
+                    if (!table.Columns.GetOrCreate(set, out var column, out var error))
+                    {
+                        errorMessage = error;
+                        return false;
+                    }
                 }
             }
 
@@ -128,6 +132,13 @@ namespace Selmelio.Database
                         catch (Exception ex)
                         {
                             err = "Error filling dataset sql=" + sql?.ToString() + ", ex=" + ex.ToString();
+                            result = false;
+                            return;
+                        }
+
+                        if (dataSet.Tables[table.Name].Rows.Count == 0)
+                        {
+                            err = "No row in " + table.Name + " with " + table.IdField + " = " + id.ToString();
                             result = false;
                             return;
                         }
@@ -169,6 +180,9 @@ namespace Selmelio.Database
                                     catch (Exception ex)
                                     {
                                         Logger("Could not add value key=" + value.Key + ", ex=" + ex.ToString());
+                                        err = "Could not add value key=" + value.Key + " because " + ex.Message;
+                                        result = false;
+                                        return;
                                     }
                                 }
                             }
@@ -205,7 +219,7 @@ namespace Selmelio.Database
             {
                 if (isConcurrentError)
                 {
-                    return Update(table, id, values, out err);
+                    return Update(table, id, values, out errorMessage);
                 }
             }
 

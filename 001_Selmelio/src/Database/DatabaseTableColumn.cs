@@ -32,10 +32,11 @@ namespace Selmelio.Database
             set
             {
                 // Setting the current type again does nothing; otherwise the table is altered
-                // before the cached type changes.
+                // before the cached type changes, and a failed alter leaves it as it was.
                 if (value != Data.Type)
                 {
-                    Table.Database.Execute(Table.Database.AlterTableAlterColumnStatement(Table.Name, Name, value), out var _);
+                    if (!Table.Database.Execute(Table.Database.AlterTableAlterColumnStatement(Table.Name, Name, value), out var _))
+                        return;
                     Data.Type = value;
                     Table.Database.Log($"Changed Column Type: " + Table.Name + ":" +Name + " to " + value.ToName());
                 }

@@ -218,7 +218,11 @@ namespace Selmelio.Database
             bool result = true;
             try
             {
-                Create(values.Select(i => i.Key).ToArray(), out _);
+                if (!Create(values.Select(i => i.Key).ToArray(), out var createError))
+                {
+                    error.Append(createError);
+                    result = false;
+                }
 
                 foreach (var pair in values.Where(p => p.Value != null))
                 {
@@ -257,7 +261,11 @@ namespace Selmelio.Database
             bool result = true;
             try
             {
-                Create(values.Keys.ToArray(), out _);
+                if (!Create(values.Keys.ToArray(), out var createError))
+                {
+                    error.Append(createError);
+                    result = false;
+                }
 
                 foreach (var pair in values.Where(p => p.Value != null))
                 {

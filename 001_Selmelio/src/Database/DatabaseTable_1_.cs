@@ -180,6 +180,7 @@ namespace Selmelio.Database
             {
                 values[IdField] = id.ToString();
                 record = new DatabaseTableRecord(this, id, values);
+                Database.OnCreate?.Invoke(new Update.Serializable { Table = Name, Id = record.Id, Values = record.Data });
                 return true;
             }
             else
@@ -204,8 +205,6 @@ namespace Selmelio.Database
                     {
                         values[IdField] = id.ToString();
                         record = new DatabaseTableRecord(this, id, values);
-                        // OnCreate is raised only on the retry path. An insert that succeeds the
-                        // first time raises no notification.
                         Database.OnCreate?.Invoke(new Update.Serializable { Table = Name, Id = record.Id, Values = record.Data });
                         return true;
                     }
@@ -256,6 +255,7 @@ namespace Selmelio.Database
             {
                 values[IdField] = id.ToString();
                 record = new DatabaseTableRecord(this, id, values);
+                Database.OnCreate?.Invoke(new Update.Serializable { Table = Name, Id = record.Id, Values = record.Data });
                 return true;
             }
             else
@@ -692,13 +692,14 @@ namespace Selmelio.Database
                     total++;
                 });
 
-                // Each duplicate is removed with its own statement. A failed delete is ignored,
-                // yet the method still returns toRemove.Count, which is the number of rows found,
-                // not the number actually removed.
+                // Each duplicate is removed with its own statement, and only the rows actually
+                // removed are counted.
+                var removed = 0;
                 foreach (var remove in toRemove)
-                    Database.Execute($"DELETE FROM {Name} where {IdField}={remove}", out string errorMessage);
+                    if (Database.Execute($"DELETE FROM {Name} where {IdField}={remove}", out string errorMessage))
+                        removed++;
 
-                return toRemove.Count;
+                return removed;
             }
         }
 
@@ -744,13 +745,14 @@ namespace Selmelio.Database
 
                 var sql = Database.ToString(statement);
                 var result = Database.Execute(sql, out errorMessage);
-                // The hash is recorded whether or not the statement succeeded, so a failed index
-                // is never retried in this session and later calls report success. Only
-                // Refresh-independent state is kept here; nothing below clears it.
-                _SessionIndexes.TryAdd(hash, statement);
-
+                // The hash is recorded only when the statement succeeded, so a failed index is
+                // tried again by a later call. Only Refresh-independent state is kept here;
+                // nothing below clears it.
                 if (result)
+                {
+                    _SessionIndexes.TryAdd(hash, statement);
                     Log($"Created index [{statement.Name}] on table [{Name}] successfully.");
+                }
 
                 return result;
             }

@@ -126,7 +126,12 @@ namespace Selmelio.Database
 
             foreach (var column in tableData.Columns)
             {
-                Database.Execute(Database.AlterTableAddFieldStatement(tableData.Name, column.Name, column.Type, column.Size), out errorMessage);
+                if (!Database.Execute(Database.AlterTableAddFieldStatement(tableData.Name, column.Name, column.Type, column.Size), out errorMessage))
+                {
+                    errorMessage = $"Error adding column {column.Name} to table {tableData.Name} because {errorMessage}";
+                    table = null;
+                    return false;
+                }
             }
 
             table = new DatabaseTable<TConnection, TCommand, TReader>(Database, tableData) { IsNewlyCreated = true };
