@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Selmelio.Core;
 using Selmelio.Database;
 using Selmelio.Database.Collections;
 using Xunit;
@@ -104,6 +105,8 @@ public class CollectionsTests
 		Assert.IsType<Special>(Assert.Single(mixed.Query(new Dictionary<string, string> { { "name", "s" } })));
 		Assert.Empty(mixed.Query(new Dictionary<string, string> { { "name", "a2" } }));
 		db.Execute($"drop table {things.Table.Name}; drop table {xrefs.Table.Name}", out _);
+		Assert.False(things.Delete(new[] { a.Data }, out error));
+		Assert.False(error.IsEmpty());
 	}
 
 	public class Fruit : OfItem
@@ -125,7 +128,10 @@ public class CollectionsTests
 		{
 			ByName = Lookups.Create(f => f.Name);
 			ByBasket = Lookups.CreateGroup(f => f.BasketId);
+			ByBasketName = Lookups.CreateGroup(f => f.Data.Get("basketname"));
 		}
+
+		public OfItemsLookupGroup<string> ByBasketName { get; }
 
 		public OfItemsLookup<string> ByName { get; }
 		public OfItemsLookupGroup<int> ByBasket { get; }
@@ -145,6 +151,8 @@ public class CollectionsTests
 
 	public class BasketFruits(Basket basket, Fruits fruits) : OfItemsCategory<Basket, Fruit>(basket, fruits, "basketid");
 
+	class BasketChildren(Basket basket, Fruits fruits) : Selmelio.Database.Collections.ByString.OfItemChildren<Basket, Fruits, Fruit, FruitModel>(basket, fruits, f => f.ByBasketName, b => b.Data.Get("name"), f => f.Data.Get("code"), code => code.ToLower());
+
 	public class Link(Record data) : OfItemXref<Basket, Fruit>(data);
 
 	public class Links(Selmelio.Database.Database database, string tableName) : OfItemsXrefs<Basket, Fruit, Link>(database, tableName, "basket", "fruit");
@@ -159,8 +167,11 @@ public class CollectionsTests
 		var fruits = new Fruits(db, NewName("off_"));
 		var basket = baskets.Create(new BasketModel { Name = "basket" });
 		Assert.Same(basket, baskets.All[basket.Id]);
+		var second = baskets.Create(new BasketModel { Name = "second" });
 		var inBasket = new BasketFruits(basket, fruits);
+		var inSecond = new BasketFruits(second, fruits);
 		Assert.Empty(inBasket.All);
+		Assert.Empty(inSecond.All);
 
 		var seen = new List<string>();
 		fruits.Subscribe(new OfItemOnCrud<Fruit>(f => seen.Add("create " + f.Name), f => seen.Add("update " + f.Name), ids => seen.Add("delete"), f => { }, () => seen.Add("refresh")));
@@ -178,9 +189,28 @@ public class CollectionsTests
 		Assert.Equal(new[] { "pear", "apple" }, inBasket.Ordered.Select(f => f.Name));
 		inBasket.SetListOrder(pear, apple);
 		Assert.Equal(new[] { "apple", "pear" }, inBasket.Ordered.Select(f => f.Name));
+		var inBasketByName = inBasket.Lookups.Create(f => f.Name);
+		var inBasketByColour = inBasket.Lookups.CreateGroup(f => f.Data.Get("colour"));
+		Assert.True(inBasketByName.TryGetValue("pear", out _));
+		Assert.True(inBasketByColour.TryGetValue("red", out _));
 
-		fruits.Update(pear, new FruitModel { BasketId = basket.Id + 1 });
+		// An item that moves to another parent leaves this one whole and joins the other.
+		Assert.True(fruits.Update(pear, new FruitModel { BasketId = second.Id }));
 		Assert.Same(apple, Assert.Single(inBasket.All));
+		Assert.Equal(new[] { "apple" }, inBasket.Ordered.Select(f => f.Name));
+		Assert.False(inBasketByName.TryGetValue("pear", out _));
+		Assert.Same(pear, Assert.Single(inSecond.All));
+
+		// A changed key moves an item in the lookups and groups, and a new key starts a group.
+		Assert.True(fruits.Update(apple, new FruitModel { Name = "green apple", CustomFields = { { "colour", "green" } } }));
+		Assert.False(inBasketByName.TryGetValue("apple", out _));
+		Assert.False(fruits.ByName.TryGetValue("apple", out _));
+		Assert.True(inBasketByColour.TryGetValue("green", out var greens) && greens.Single() == apple);
+		Assert.True(inBasketByColour.TryGetValue("red", out var reds) && reds.Length == 0);
+
+		// A failed write stops the update before custom data and the hooks.
+		Assert.False(fruits.Update(apple, new FruitModel { CustomFields = { { "bad name", "x" } }, CustomData = { { "kept", "no" } } }));
+		Assert.True(apple.CustomData.Get("kept").IsEmpty());
 
 		var reread = new Fruits(db, fruits.Table.Name).All[apple.Id];
 		Assert.Equal("BC", reread.CustomData.Get("origin"));
@@ -198,8 +228,34 @@ public class CollectionsTests
 		Assert.False(fruits.ByName.TryGetValue("apple", out _));
 		Assert.Empty(inBasket.All);
 		fruits.Table.Refresh();
-		Assert.Equal(new[] { "create apple", "create pear", "update pear", "delete", "refresh" }, seen);
+		Assert.Equal(new[] { "create apple", "create pear", "update pear", "update green apple", "delete", "refresh" }, seen);
 		db.Execute($"drop table {baskets.Table.Name}; drop table {fruits.Table.Name}; drop table {links.Table.Name}", out _);
+	}
+
+	[Fact]
+	public void OfItemChildrenFollowTheirParent()
+	{
+		var db = TablesTests.NewDatabase();
+		var baskets = new Baskets(db, NewName("ofb_"));
+		var fruits = new Fruits(db, NewName("off_"));
+		var children = new BasketChildren(baskets.Create(new BasketModel { Name = "basket" }), fruits);
+		var kiwi = children.Create(new FruitModel { Name = "kiwi", CustomFields = { { "basketname", "basket" }, { "code", "Kiwi" }, { "colour", "green" } } });
+		Assert.True(children.Contains("KIWI"));
+		Assert.Same(kiwi, children.Get("kiwi"));
+
+		var byColour = children.Lookups.Create(f => f.Data.Get("colour"));
+		Assert.True(byColour.TryGetValue("green", out _));
+		Assert.True(children.Update(kiwi, new FruitModel { CustomFields = { { "colour", "brown" } } }));
+		Assert.False(byColour.TryGetValue("green", out _));
+		Assert.True(byColour.TryGetValue("brown", out _));
+
+		Assert.Same(kiwi, Assert.Single(children.Ordered));
+		fruits.Update(kiwi, new FruitModel { CustomFields = { { "basketname", "other" } } });
+		Assert.Empty(children.Ordered);
+		Assert.False(byColour.TryGetValue("brown", out _));
+		fruits.Update(kiwi, new FruitModel { CustomFields = { { "basketname", "basket" } } });
+		Assert.True(children.Contains("kiwi"));
+		db.Execute($"drop table {baskets.Table.Name}; drop table {fruits.Table.Name}", out _);
 	}
 
 	public class Note : Serializable
@@ -228,7 +284,10 @@ public class CollectionsTests
 		db.Execute($"drop table {notes.Table.Name}", out _);
 	}
 
-	record Item(int Id, string Name, int Group);
+	record Item(int Id, string Name, int Group)
+	{
+		public string Name { get; set; } = Name;
+	}
 
 	[Fact]
 	public void ItemsLookupsFollowAPlainList()
@@ -257,5 +316,29 @@ public class CollectionsTests
 		list.Add(d);
 		lookups.OnCreate(d);
 		Assert.Equal(4, cached.Value);
+
+		// An update moves an item to its new key and group, and a new instance replaces the stored one.
+		b.Name = "E";
+		lookups.OnUpdate(b);
+		Assert.False(byName.TryGetValue("b", out _));
+		Assert.True(byName.TryGetValue("e", out var e));
+		Assert.Same(b, e);
+		var c = list[2] with { Group = 30 };
+		list[2] = c;
+		lookups.OnUpdate(c);
+		Assert.True(byName.TryGetValue("c", out var storedC));
+		Assert.Same(c, storedC);
+		Assert.Equal(1, byGroup.Count(20));
+		Assert.Equal(1, byGroup.Count(30));
+
+		// Two items that start the same new group at once both land in it.
+		using var together = new Barrier(2);
+		var many = new ItemsLookups<Item>(() => [], i => i.Id);
+		var byGroupMany = many.CreateGroup(i => { together.SignalAndWait(5000); return i.Group; });
+		Assert.Equal(0, byGroupMany.Count(1));
+		var threads = new[] { 1, -1 }.Select(sign => new Thread(() => { for (var g = 1; g <= 100; g++) many.OnCreate(new Item(sign * g, "n", g)); })).ToArray();
+		foreach (var thread in threads) thread.Start();
+		foreach (var thread in threads) thread.Join();
+		Assert.Equal(200, Enumerable.Range(1, 100).Sum(byGroupMany.Count));
 	}
 }

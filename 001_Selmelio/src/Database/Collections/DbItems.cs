@@ -180,13 +180,18 @@ public class DbItems<T, TModel> : DbItems where T : DbItem where TModel : DbItem
     }
     public virtual bool Delete(T[] items, out string errorMessage)
     {
-        // Each delete overwrites errorMessage, so only the last item's message is left.
+        // Every item is tried; a failure leaves false and the message of the last failed item.
         errorMessage = null!;
+        var result = true;
         foreach (var item in items)
         {
-            Delete(item, out errorMessage!);
+            if (!Delete(item, out var error))
+            {
+                errorMessage = error;
+                result = false;
+            }
         }
-        return true;
+        return result;
     }
     public virtual T? CreateInstance(Record record)
     {

@@ -119,27 +119,27 @@ namespace Selmelio.Database.Collections
         /// <summary>
         /// Does nothing when the pair already exists, so repeated calls leave a single row.
         /// </summary>
-        public void Create(T1 item1, T2 item2)
+        public bool Create(T1 item1, T2 item2)
         {
             if (Contains(item1, item2))
-                return;
+                return true;
 
             var conditions = new Dictionary<string, string>()
             {
                 { Key1, item1.Id.ToString() },
                 { Key2, item2.Id.ToString() },
             };
-            // The inserted record and any error are discarded; the caller gets no result.
-            Table.Insert(conditions, out var record, out var error);
+            // The inserted record and the error text are discarded; the caller gets the result.
+            return Table.Insert(conditions, out var record, out var error);
         }
 
         /// <summary>
         /// Removes every row for the pair; when no row matches, the statement affects nothing.
         /// </summary>
-        public void Delete(T1 item1, T2 item2)
+        public bool Delete(T1 item1, T2 item2)
         {
             var sb = new StringBuilder("delete from " + Table.Name + " where ").Append($"{Key1}={item1.Id} and {Key2}={item2.Id}");
-            Table.Database.Execute(sb.ToString(), out var error);
+            return Table.Database.Execute(sb.ToString(), out var error);
         }
     }
 

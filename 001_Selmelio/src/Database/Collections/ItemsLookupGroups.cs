@@ -152,6 +152,9 @@ namespace Selmelio.Database.Collections
 
         public void OnUpdate(T item)
         {
+            // An item missing from the group of its current key changed key: it leaves its old group.
+            if (_All.IsValueCreated && !(GetKey(item, out var key) && All.TryGetValue(key, out var d) && d.ContainsKey(GetId(item))))
+                foreach (var group in All.Values) group.TryRemove(GetId(item), out _);
             OnCreateOrUpdate(item);
         }
 
@@ -174,8 +177,7 @@ namespace Selmelio.Database.Collections
                 return;
             }
 
-            // Adds to an existing group or starts a new one. The item is not removed from the
-            // group of an old key, so changing an item's key leaves it in both groups.
+            // Adds to an existing group or starts a new one.
             if (All.TryGetValue(key, out var d))
             {
                 d.TryAdd(GetId(item), item);
@@ -186,9 +188,8 @@ namespace Selmelio.Database.Collections
 
                 d.TryAdd(GetId(item), item);
 
-                // If another thread added the same key first, this new group is discarded along
-                // with the item.
-                All.TryAdd(key, d);
+                // If another thread added the same key first, the item joins that group.
+                All.GetOrAdd(key, d).TryAdd(GetId(item), item);
             }
         }
 

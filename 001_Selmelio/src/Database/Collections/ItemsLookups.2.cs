@@ -38,18 +38,16 @@ public class ItemsLookups<T> where T : class
         return value;
     }
 
-    public ItemsLookup<T, TKey> Create<TKey>(Func<T, TKey> keyGetter, Func<TKey, TKey>? keyNormalizer = null, Func<int, bool>? keyValidator = default)
+    public ItemsLookup<T, TKey> Create<TKey>(Func<T, TKey> keyGetter, Func<TKey, TKey>? keyNormalizer = null, Func<TKey, bool>? keyValidator = default)
     {
-        // The keyValidator argument is not passed on here, so this overload builds the lookup with
-        // the normalizer alone.
-        var value = new ItemsLookup<T, TKey>(Master, keyGetter, keyNormalizer: keyNormalizer);
+        var value = new ItemsLookup<T, TKey>(Master, keyGetter, keyNormalizer: keyNormalizer, keyValidator: keyValidator);
         All.Add(value);
         return value;
     }
 
-    public ItemsLookupGroup<T, string> CreateGroup(Func<T, string> keyGetter, Func<string, string>? keyNormalizer = null, Func<int, bool>? keyValidator = default)
+    public ItemsLookupGroup<T, string> CreateGroup(Func<T, string> keyGetter, Func<string, string>? keyNormalizer = null, Func<string, bool>? keyValidator = default)
     {
-        var value = new ByStringLookupGroup<T>(Master, IdGetter, keyGetter, keyNormalizer: keyNormalizer);
+        var value = new ByStringLookupGroup<T>(Master, IdGetter, keyGetter, keyNormalizer: keyNormalizer, keyValidator: keyValidator);
         All.Add(value);
         return value;
     }

@@ -79,6 +79,8 @@ namespace Selmelio.Database.Collections
         {
             return !key.IsEmpty();
         }
+
+        internal override bool HasKey(T item, string key) => GetKeys(item, out var keys) && keys.Contains(key);
     }
 
     public class ByIntegerLookup<T> : ItemsLookup<T, int> where T : class
@@ -153,6 +155,8 @@ namespace Selmelio.Database.Collections
             return key != null;
         }
 
+        internal virtual bool HasKey(T item, TKey key) => GetKey(item, out var current) && Equals(current, key);
+
         internal TKey NormalizeKey(TKey key)
         {
             if(KeyNormalizer == null)
@@ -179,6 +183,15 @@ namespace Selmelio.Database.Collections
 
         public void OnUpdate(T item)
         {
+            if (_All.IsValueCreated)
+            {
+                var isValid = GetKey(item, out var key);
+                // An item not stored under its current key changed key or instance: the keys it no
+                // longer has are dropped, and it replaces the item stored under its key.
+                if (!(isValid && All.TryGetValue(key, out var stored) && stored == item))
+                    foreach (var old in All.Where(p => p.Value == item && !HasKey(item, p.Key)).ToArray()) All.TryRemove(old);
+                if (isValid) All[key] = item;
+            }
             OnCreateOrUpdate(item);
         }
 
@@ -195,8 +208,7 @@ namespace Selmelio.Database.Collections
             if (!_All.IsValueCreated) return;
             if (GetKey(item, out var key))
             {
-                // TryAdd keeps an existing entry, so an update that keeps its key does not replace
-                // the stored item, and an update that changes the key leaves the old key in place.
+                // TryAdd keeps an existing entry; OnUpdate has already stored an updated item.
                 All.TryAdd(key, item);
             }
         }

@@ -576,18 +576,18 @@ namespace Selmelio.Database.Collections
         }
 
         /// <summary>
-        /// Null item or model does nothing. Columns are written only when something changed, then
-        /// custom data, then the model hook, then lookups.
+        /// Null item or model does nothing and returns false. Columns are written only when
+        /// something changed, then custom data, then the model hook, then lookups.
         /// </summary>
-        public virtual void Update(T item, TModel model)
+        public virtual bool Update(T item, TModel model)
         {
-            if (item == null || model == null) return;
+            if (item == null || model == null) return false;
 
             var u = model.ToUpdater(item);
             if (u.Count > 0)
             {
-                // Any update error is discarded; custom data and the hooks still run.
-                item.Data.Update(u, out var error);
+                // A failed write stops here, before custom data and the hooks.
+                if (!item.Data.Update(u, out var error)) return false;
             }
 
             if (model.CustomData != null)
@@ -598,6 +598,7 @@ namespace Selmelio.Database.Collections
             model.OnUpdate(item);
 
             Lookups.OnUpdate(item);
+            return true;
         }
     }
 

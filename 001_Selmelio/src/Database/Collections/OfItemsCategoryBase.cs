@@ -99,12 +99,19 @@ namespace Selmelio.Database.Collections
 
             if (IsMatch(item))
             {
-                Lookups.OnUpdate(item);
+                // An item that now belongs to this parent joins it as a created one does.
+                if (!Lookup.ContainsKey(item.Id))
+                    OnMasterCreate(item);
+                else
+                    Lookups.OnUpdate(item);
             }
-            else
+            else if (Lookup.TryRemove(item.Id, out T temp))
             {
-                // An item that no longer belongs to this parent is dropped from Lookup.
-                Lookup.TryRemove(item.Id, out T temp);
+                // An item that no longer belongs to this parent is dropped from Lookup, the keyed
+                // lookups and the arrays.
+                Lookups.OnDelete(temp);
+                InvalidateArrays();
+                ClearLegacyLookups();
             }
         }
         /// <summary>
@@ -444,6 +451,9 @@ namespace Selmelio.Database.Collections
             }
             public void OnUpdate(T item)
             {
+                // An item not stored under its current key changed key: its old key is dropped.
+                if (_All.IsValueCreated && !(GetKey(item, out var key) && All.TryGetValue(key, out var stored) && stored == item))
+                    foreach (var old in All.Where(p => p.Value == item).ToArray()) All.TryRemove(old);
                 OnCreateOrUpdate(item);
             }
             private bool GetKey(T item, out TTKey key)
@@ -605,6 +615,9 @@ namespace Selmelio.Database.Collections
             }
             public void OnUpdate(T item)
             {
+                // An item missing from the group of its current key changed key: it leaves its old group.
+                if (_All.IsValueCreated && !(GetKey(item, out var key) && All.TryGetValue(key, out var items) && items.ContainsKey(item.Id)))
+                    foreach (var group in All.Values) group.TryRemove(item.Id, out var temp);
                 OnCreateOrUpdate(item);
             }
             private TTKey GetKey(T item)
@@ -623,14 +636,10 @@ namespace Selmelio.Database.Collections
                     return;
                 }
 
-                if (
-                            GetKey(item, out var key)
-                        &&  All.TryGetValue(key, out var items)
-                    )
+                if (GetKey(item, out var key))
                 {
-                    // Only an existing group receives the item; a key with no group yet gets none
-                    // until the next rebuild.
-                    items.TryAdd(item.Id, item);
+                    // A key with no group yet starts one.
+                    All.GetOrAdd(key, _ => new ConcurrentDictionary<int, T>()).TryAdd(item.Id, item);
                 }
             }
             public void OnRefresh()

@@ -20,7 +20,8 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
                                                                   where TModel : OfItemModel<T>
 {
     /// <summary>
-    /// Identity by default. Passing null to the second constructor keeps this default.
+    /// Identity by default. Passing null to the second constructor keeps this default. Applied to
+    /// every child id and to the ids given to Get and Contains.
     /// </summary>
     internal Func<string, string> KeyNormalizer { get; } = key => key;
 
@@ -34,7 +35,7 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
     {
         Parent = parent;
         Master = master;
-        ChildIdGetter = childIdGetter;
+        ChildIdGetter = item => KeyNormalizer(childIdGetter(item) ?? string.Empty);
         ParentIdGetter = parentIdGetter;
 
         _Lookup = new(LookupGetter);
@@ -116,8 +117,8 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
     int? _LastListOrder;
 
     /// <summary>
-    /// Cached after the first call. With no children the last order is 0, so the first child gets
-    /// 1. Otherwise it is read from the last item in Ordered.
+    /// Cached after the first call until the cache is cleared. With no children the last order is
+    /// 0, so the first child gets 1. Otherwise it is read from the last item in Ordered.
     /// </summary>
     private int LastListOrder()
     {
@@ -142,9 +143,12 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
     /// </summary>
     private int GetNextListOrder()
     {
-        var listOrder = LastListOrder() + 1;
-        _LastListOrder = listOrder;
-        return listOrder;
+        lock (SetListOrderLocker)
+        {
+            var listOrder = LastListOrder() + 1;
+            _LastListOrder = listOrder;
+            return listOrder;
+        }
     }
 
     #endregion
@@ -154,7 +158,8 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
     public virtual T Create(TModel itemData)
     {
         var item = Master.Create(itemData);
-        Lookup.TryAdd(ChildIdGetter(item), item);
+        // A child with an empty id is left out of Lookup, as a rebuild leaves it out.
+        if (!ChildIdGetter(item).IsEmpty()) Lookup.TryAdd(ChildIdGetter(item), item);
         Lookups.OnCreate(item);
 
         // The order number is set after the item is indexed, and the arrays are invalidated
@@ -175,7 +180,7 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
         foreach (var itemData in itemDatas)
         {
             var item = Master.Create(itemData);
-            Lookup.TryAdd(ChildIdGetter(item), item);
+            if (!ChildIdGetter(item).IsEmpty()) Lookup.TryAdd(ChildIdGetter(item), item);
             Lookups.OnCreate(item);
 
             item.ListOrders.Update(ListOrderKey, GetNextListOrder());
@@ -192,10 +197,11 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
 
     #region UPDATE
 
-    public virtual void Update(T item, TModel data)
+    public virtual bool Update(T item, TModel data)
     {
-        Master.Update(item, data);
+        if (!Master.Update(item, data)) return false;
         Lookups.OnUpdate(item);
+        return true;
     }
 
     #endregion
@@ -211,7 +217,7 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
         // from MasterLookup.
         if (!_Lookup.IsValueCreated) return;
 
-        if (IsMatch(item))
+        if (IsMatch(item) && !ChildIdGetter(item).IsEmpty())
         {
             Lookup.TryAdd(ChildIdGetter(item), item);
             Lookups.OnCreate(item);
@@ -229,12 +235,19 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
 
         if (IsMatch(item))
         {
-            Lookups.OnUpdate(item);
+            // A child that now belongs to this parent joins it as a created one does.
+            if (!Lookup.Values.Contains(item))
+                OnMasterCreate(item);
+            else
+                Lookups.OnUpdate(item);
         }
-        else
+        else if (Lookup.TryRemove(ChildIdGetter(item), out var removed))
         {
-            // A child whose parent key no longer matches this parent is dropped from Lookup.
-            Lookup.TryRemove(ChildIdGetter(item), out var _);
+            // A child whose parent key no longer matches this parent is dropped from Lookup, the
+            // indexes and the arrays.
+            Lookups.OnDelete(removed);
+            InvalidateArrays();
+            ClearLegacyLookups();
         }
     }
 
@@ -300,6 +313,7 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
 
     public virtual void ClearCache()
     {
+        _LastListOrder = null;
         if (!_Lookup.IsValueCreated) return;
 
         InvalidateArrays();
@@ -348,9 +362,9 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
 
     #region SELECT
 
-    public T Get(string id) => _Lookup.Value.Get(id);
+    public T Get(string id) => _Lookup.Value.Get(KeyNormalizer(id));
 
-    public bool Get(string id, out T item) => _Lookup.Value.TryGetValue(id, out item);
+    public bool Get(string id, out T item) => _Lookup.Value.TryGetValue(KeyNormalizer(id), out item);
 
     #endregion
 
@@ -410,7 +424,7 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
 
     #region UTILITIES
 
-    public bool Contains(string id) => _Lookup.Value.ContainsKey(id);
+    public bool Contains(string id) => _Lookup.Value.ContainsKey(KeyNormalizer(id));
 
     public void GenerateTokensOn(string field)
     {
@@ -551,6 +565,9 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
 
         public void OnUpdate(T item)
         {
+            // An item not stored under its current key changed key: its old key is dropped.
+            if (_All.IsValueCreated && !(GetKey(item, out var key) && All.TryGetValue(key, out var stored) && stored == item))
+                foreach (var old in All.Where(p => p.Value == item).ToArray()) All.TryRemove(old);
             OnCreateOrUpdate(item);
         }
 
@@ -708,6 +725,9 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
 
         public void OnUpdate(T item)
         {
+            // An item missing from the group of its current key changed key: it leaves its old group.
+            if (_All.IsValueCreated && !(GetKey(item, out var key) && All.TryGetValue(key, out var dict) && dict.ContainsKey(item.Id)))
+                foreach (var group in All.Values) group.TryRemove(item.Id, out _);
             OnCreateOrUpdate(item);
         }
 
@@ -724,11 +744,10 @@ public abstract class OfItemChildren<TParent, TMaster, T, TModel> where TParent 
             if (!_All.IsValueCreated) return;
 
 
-            // Only adds into a group that already exists. An item with a new key shows up in this
-            // group index only after it is rebuilt.
-            if (GetKey(item, out var key) && All.TryGetValue(key, out var dict))
+            // Adds into the group of the key, starting it when the key is new.
+            if (GetKey(item, out var key))
             {
-                dict.TryAdd(item.Id, item);
+                All.GetOrAdd(key, _ => new ConcurrentDictionary<int, T>()).TryAdd(item.Id, item);
             }
         }
 
