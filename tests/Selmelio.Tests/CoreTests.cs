@@ -1,6 +1,6 @@
 using System.Collections.Concurrent;
 using Newtonsoft.Json;
-using PrisaRia.Date;
+using Nager.Date;
 using Selmelio.Core;
 using Selmelio.Core.BrisaTo;
 using Selmelio.Core.NET8;
@@ -218,7 +218,7 @@ public class CoreTests
 		Assert.True(new DateTime(2022, 1, 3).IsPublicHoliday());   // New Year's Day on a Saturday
 		Assert.False(new DateTime(2026, 7, 3).IsPublicHoliday());
 		Assert.Equal(new DateTime(2026, 6, 29, 8, 0, 0), new DateTime(2026, 6, 27, 9, 0, 0).AddBusinessHours(3));
-		Assert.True(PrisaRia.Date.Extensions.DateTimeExtension.IsWeekend(new DateTime(2026, 6, 28), CountryCode.CA));
+		Assert.True(Nager.Date.Extensions.DateTimeExtension.IsWeekend(new DateTime(2026, 6, 28), CountryCode.CA));
 	}
 
 	[Fact]

@@ -1,4 +1,4 @@
-using PrisaRia.Date;
+using Nager.Date;
 using System;
 
 namespace Selmelio.Core

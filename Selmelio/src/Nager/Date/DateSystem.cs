@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PrisaRia.Date.Contract;
-using PrisaRia.Date.Extensions;
-using PrisaRia.Date.Model;
+using Nager.Date.Contract;
+using Nager.Date.Extensions;
+using Nager.Date.Model;
 
-namespace PrisaRia.Date
+namespace Nager.Date
 {
     /// <summary>
     /// Public holidays and weekends by country

@@ -1,4 +1,4 @@
-namespace PrisaRia.Date
+namespace Nager.Date
 {
     /// <summary>
     /// Type of public holiday

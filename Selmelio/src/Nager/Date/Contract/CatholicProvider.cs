@@ -1,6 +1,6 @@
 using System;
 
-namespace PrisaRia.Date.Contract
+namespace Nager.Date.Contract
 {
     public class CatholicProvider : ICatholicProvider
     {

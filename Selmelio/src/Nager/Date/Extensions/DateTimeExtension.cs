@@ -1,7 +1,7 @@
 using System;
-using PrisaRia.Date.Contract;
+using Nager.Date.Contract;
 
-namespace PrisaRia.Date.Extensions
+namespace Nager.Date.Extensions
 {
     /// <summary>
     /// Extension for DateTime

@@ -1,6 +1,6 @@
 using System;
 
-namespace PrisaRia.Date.Model
+namespace Nager.Date.Model
 {
 
     /// <summary>

@@ -1,4 +1,4 @@
-namespace PrisaRia.Date
+namespace Nager.Date
 {
     /// <summary>
     /// ISO 3166-1 alpha-2 country codes
