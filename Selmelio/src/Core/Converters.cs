@@ -251,7 +251,7 @@ namespace Selmelio.Core
 
             // Any other collection, such as a list of strings, gives each item as a string.
             if (value is System.Collections.IEnumerable items)
-                return items.Cast<object>().Select(i => (string)ToString(i)).ToArray();
+                return items.Cast<object>().Select(i => ToString(i)).ToArray();
 
             try
             {

@@ -187,8 +187,7 @@ namespace Selmelio.Core
 				return new AsyncResult<CurlResponse>(res.ErrorMessage);
 			}
 
-			var res2 = await CurlResponse.New(res.Data, IsBinaryResponse);
-			return new AsyncResult<CurlResponse>(res2);
+			return new AsyncResult<CurlResponse>(await CurlResponse.New(res.Data, IsBinaryResponse));
 		}
 
 		public bool IgnoreSSLErrors { get; set; }

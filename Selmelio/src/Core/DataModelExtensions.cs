@@ -133,7 +133,7 @@ namespace Selmelio.Core
 
         public static Dictionary<string, string> ToUpdate<T>(this iSerializable data, T item, Func<T, string, string> propertyValueGetter)
         {
-            var typePropeties = typeof(T).StringablePublicProperties();
+            var typeProperties = typeof(T).StringablePublicProperties();
             var result = new Dictionary<string, string>();
             foreach (var pair in data.GetType().StringablePublicProperties().Where(p => p.Value.IsDefined(typeof(JsonPropertyAttribute))))
             {
@@ -143,7 +143,7 @@ namespace Selmelio.Core
                 var newValue = pair.Value.GetDatabaseValue(data);
                 // When the item has a property of the same lower-cased name, it decides the
                 // comparison and the getter is never called for it.
-                if (typePropeties.TryGetValue(pair.Value.Name.ToLower(), out PropertyInfo currentValueProperty))
+                if (typeProperties.TryGetValue(pair.Value.Name.ToLower(), out PropertyInfo currentValueProperty))
                 {
                     var currentValue = currentValueProperty.GetDatabaseValue(item);
                     if (newValue.Equals(currentValue)) continue;

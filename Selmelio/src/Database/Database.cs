@@ -7,7 +7,6 @@ using System.Text;
 namespace Selmelio.Database
 {
     using Selmelio.Core;
-    using Core;
     using System;
     using System.Collections.Generic;
     using System.Data;

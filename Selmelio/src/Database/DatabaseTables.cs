@@ -8,7 +8,6 @@ using System.Linq;
 namespace Selmelio.Database
 {
     using Selmelio.Core;
-    using Core;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;

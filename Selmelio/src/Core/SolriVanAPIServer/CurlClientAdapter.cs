@@ -42,9 +42,9 @@ public class CurlClientAdapter : HttpClientAdapter
 	}
 
 	/// <summary>
-	/// Hides the base Use so a caller can install this adapter without building one.
+	/// Installs a new CurlClientAdapter, so a caller need not build one.
 	/// </summary>
-	public new static void Use()
+	public static void Use()
 	{
 		Use(new CurlClientAdapter());
 	}

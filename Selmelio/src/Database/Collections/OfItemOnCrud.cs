@@ -1,5 +1,4 @@
 using System;
-using Selmelio.Database.OfModels;
 
 namespace Selmelio.Database.Collections
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Selmelio.Core;
-using Selmelio.Database.OfModels;
 using Newtonsoft.Json;
 
 namespace Selmelio.Database.Collections

@@ -258,9 +258,9 @@ public abstract class OfItemsXrefs<T1, T2, TItem> : OfItems<TItem> where T1 : Of
         var joined = new ConcurrentDictionary<int, T2>();
         values.Process(x =>
         {
-            if (x.IsEnabled && master.All.TryGetValue(x.Data.Get<int>(Item2Key), out var item1))
+            if (x.IsEnabled && master.All.TryGetValue(x.Data.Get<int>(Item2Key), out var item2))
             {
-                joined.TryAdd(item1.Id, item1);
+                joined.TryAdd(item2.Id, item2);
             }
         });
 
