@@ -24,7 +24,7 @@ namespace Selmelio.Core {
 
             // ToArray copies the keys to remove before any removal takes place.
             foreach (var k in currentValue.Keys.Where(k => !freshItems.ContainsKey(k)).ToArray()) {
-                currentValue.TryRemove(k, out T d);
+                currentValue.TryRemove(k, out _);
             }
 
         }

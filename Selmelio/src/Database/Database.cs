@@ -146,7 +146,7 @@ namespace Selmelio.Database
                         {
                             foreach (var value in values)
                             {
-                                if (table.Columns.GetOrCreate(value.Key, out var c, out var error))
+                                if (table.Columns.GetOrCreate(value.Key, out var c, out _))
                                 {
                                     try
                                     {

@@ -531,7 +531,7 @@ namespace Selmelio.Database
         public IEnumerable<DatabaseTableRecord> Query(string selectStatement)
         {
             Dictionary<string, string>[] selection;
-            if (!Database.Select(selectStatement, null, false, out selection, out string errorMessage))
+            if (!Database.Select(selectStatement, null, false, out selection, out _))
                 return new DatabaseTableRecord[0];
             return selection.Select(i => new DatabaseTableRecord(this, i.Get(IdField).ToInteger(), i));
         }

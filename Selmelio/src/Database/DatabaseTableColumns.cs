@@ -326,7 +326,7 @@ namespace Selmelio.Database
         {
             if (All.ContainsKey(columnName))
                 return;
-            Create(columnName,  GetDatabaseTableColumnType<TValueType>(), 10, out var dtc, out var s);
+            Create(columnName,  GetDatabaseTableColumnType<TValueType>(), 10, out _, out _);
 
         }
 

@@ -139,7 +139,7 @@ namespace Selmelio.Database.Collections
         public bool Delete(T1 item1, T2 item2)
         {
             var sb = new StringBuilder("delete from " + Table.Name + " where ").Append($"{Key1}={item1.Id} and {Key2}={item2.Id}");
-            return Table.Database.Execute(sb.ToString(), out var error);
+            return Table.Database.Execute(sb.ToString(), out _);
         }
     }
 

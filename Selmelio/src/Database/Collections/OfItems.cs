@@ -587,7 +587,7 @@ namespace Selmelio.Database.Collections
             if (u.Count > 0)
             {
                 // A failed write stops here, before custom data and the hooks.
-                if (!item.Data.Update(u, out var error)) return false;
+                if (!item.Data.Update(u, out _)) return false;
             }
 
             if (model.CustomData != null)

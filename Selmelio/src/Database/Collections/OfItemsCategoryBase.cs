@@ -104,11 +104,11 @@ namespace Selmelio.Database.Collections
                 else
                     Lookups.OnUpdate(item);
             }
-            else if (Lookup.TryRemove(item.Id, out T temp))
+            else if (Lookup.TryRemove(item.Id, out T removed))
             {
                 // An item that no longer belongs to this parent is dropped from Lookup, the keyed
                 // lookups and the arrays.
-                Lookups.OnDelete(temp);
+                Lookups.OnDelete(removed);
                 InvalidateArrays();
                 ClearLegacyLookups();
             }
@@ -127,9 +127,9 @@ namespace Selmelio.Database.Collections
             bool changeMade = false;
             foreach (int id in ids)
             {
-                if (Lookup.TryRemove(id, out T temp))
+                if (Lookup.TryRemove(id, out T removed))
                 {
-                    Lookups.OnDelete(temp);
+                    Lookups.OnDelete(removed);
                     changeMade = true;
                 }
             }
@@ -271,7 +271,7 @@ namespace Selmelio.Database.Collections
                 )
             {
                 Lookups.OnDelete(item);
-                _Lookup.Value.TryRemove(item.Id, out T temp);
+                _Lookup.Value.TryRemove(item.Id, out _);
             }
             InvalidateArrays();
 
@@ -299,7 +299,7 @@ namespace Selmelio.Database.Collections
                     if (_Lookup.Value.ContainsKey(item.Id))
                     {
                         deleted.Add(item);
-                        _Lookup.Value.TryRemove(item.Id, out T temp);
+                        _Lookup.Value.TryRemove(item.Id, out _);
                     }
                 }
                 // The keyed lookups are told once, with every removed item together.
@@ -494,7 +494,7 @@ namespace Selmelio.Database.Collections
                 // item was indexed under.
                 if (GetKey(item, out var key))
                 {
-                    All.TryRemove(key, out var temp);
+                    All.TryRemove(key, out _);
                 }
             }
             public void OnDelete(T[] items)
@@ -508,7 +508,7 @@ namespace Selmelio.Database.Collections
                 {
                     if (GetKey(item, out var key))
                     {
-                        All.TryRemove(key, out var temp);
+                        All.TryRemove(key, out _);
                     }
                 }
             }
@@ -616,7 +616,7 @@ namespace Selmelio.Database.Collections
             {
                 // An item missing from the group of its current key changed key: it leaves its old group.
                 if (_All.IsValueCreated && !(GetKey(item, out var key) && All.TryGetValue(key, out var items) && items.ContainsKey(item.Id)))
-                    foreach (var group in All.Values) group.TryRemove(item.Id, out var temp);
+                    foreach (var group in All.Values) group.TryRemove(item.Id, out _);
                 OnCreateOrUpdate(item);
             }
             private TTKey GetKey(T item)
@@ -662,7 +662,7 @@ namespace Selmelio.Database.Collections
                         &&  All.TryGetValue(key, out var items)
                     )
                 {
-                    items.TryRemove(item.Id, out var temp);
+                    items.TryRemove(item.Id, out _);
                 }
             }
             public void OnDelete(T[] items)
@@ -681,7 +681,7 @@ namespace Selmelio.Database.Collections
                     {
                         foreach (var item in group.ToArray())
                         {
-                            groups.TryRemove(item.Id, out var temp);
+                            groups.TryRemove(item.Id, out _);
                         }
                     }
                 }
